@@ -433,7 +433,7 @@ public class AIController : MonoBehaviour
 
         // Reaching this stage counts the first sibling as eaten, without its audio, so checkpoint
         // loads skip the cue.
-        if (stage >= Variables.StageState.CageBreak_Orro)
+        if (stage >= Variables.StageState.Fetus)
         {
             SiblingEaten(playAudio: false);
         }

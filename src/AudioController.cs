@@ -310,7 +310,7 @@ public class AudioController : MonoBehaviour
         // The switch to post-Blastocyst ambience happens only once. After that, later stage
         // changes do not touch ambience again.
         if (_pastBlastocyst) return;
-        if (_gameManager.stageState > State.Blastocyst)
+        if (_gameManager.stageState > Variables.StageState.Blastocyst)
         {
             _pastBlastocyst = true;
             // Passing Nursury makes the nursery slots re-evaluate, moving the sound from slot 2 to

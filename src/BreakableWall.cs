@@ -100,9 +100,9 @@ public class BreakableWall : MonoBehaviour
         }
 
         if (_isFleshyWall)
-            _levelController.PlaySFX2D(SFXTypes.Wall, SFXActions.FleshyWall);
+            _levelController.PlaySFX2D(SFXTypes.Wall, SFXActions.CollideFlesh);
         else
-            _levelController.PlaySFX2D(SFXTypes.Wall, SFXActions.BreakWall);
+            _levelController.PlaySFX2D(SFXTypes.Wall, SFXActions.CollideRock);
     }
 
     IEnumerator TryRegenerateWall(WallProximityHandler proximityHandler)
@@ -128,9 +128,9 @@ public class BreakableWall : MonoBehaviour
         }
 
         if (_isFleshyWall)
-            _levelController.PlaySFX3D(SFXTypes.Wall, SFXActions.RegenerateFleshyWall, transform.position);
+            _levelController.PlaySFX3D(SFXTypes.Wall, SFXActions.RegenFlesh, transform.position);
         else
-            _levelController.PlaySFX3D(SFXTypes.Wall, SFXActions.RegenerateWall, transform.position);
+            _levelController.PlaySFX3D(SFXTypes.Wall, SFXActions.RegenRock, transform.position);
 
         yield return StartCoroutine(RegenerateWall());
     }

@@ -29,7 +29,7 @@ public class CollisionController : MonoBehaviour
     /// </summary>
     public bool IsEnemyOfType(Variables.Creatures creatureType)
     {
-        return ((CreatureType & creatureType) != Variables.Creatures.NoCreature);
+        return ((CreatureType & creatureType) != 0);
     }
 
     private EnemyController _enemyController;

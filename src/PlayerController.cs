@@ -536,7 +536,7 @@ public class PlayerController : MonoBehaviour, IAttachable, IFeedable
         _dangerCounter = _dangerInvincibilityTime;
         _shadowMaterial.color = _shadowInvincibleColor;
 
-        if (_gameManager.stageState < Variables.StageState.Nursery)
+        if (_gameManager.stageState < Variables.StageState.Blastocyst)
         {
             _gameManager.PlayPlayerSFX(Variables.PlayerSFXTypes.DamageSmall);
         }
@@ -822,7 +822,7 @@ public class PlayerController : MonoBehaviour, IAttachable, IFeedable
                 UpdateTargetFOVSize(Variables.PlayerVariables.STAGEFOV[(int)Variables.StageState.Blastocyst]);
                 break;
             case Variables.GameTriggers.NurseryWall:
-                UpdateTargetFOVSize(Variables.PlayerVariables.STAGEFOV[(int)Variables.StageState.Nursery]);
+                UpdateTargetFOVSize(Variables.PlayerVariables.STAGEFOV[(int)Variables.StageState.Blastocyst]);
 
                 // Resets nutrients to the current stage threshold, dropping progress toward the
                 // next stage.

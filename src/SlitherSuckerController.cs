@@ -1,5 +1,4 @@
 using System.Collections;
-using Generic;
 using UnityEngine;
 using UnityEngine.Experimental.U2D.IK;
 

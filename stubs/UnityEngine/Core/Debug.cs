@@ -1,0 +1,29 @@
+// Stand-in for Unity's Debug console and Gizmos: log lines go to the host; gizmos draw nothing.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        /// <summary>Each logged line, with "error" or "log"; the host prints them, tests may collect them.</summary>
+        public static event Action<string, string> Logged;
+
+        public static void Log(object message) => Logged?.Invoke("log", message?.ToString());
+        public static void LogWarning(object message) => Logged?.Invoke("warning", message?.ToString());
+        public static void LogError(object message) => Logged?.Invoke("error", message?.ToString());
+        public static void LogException(Exception e) => Logged?.Invoke("error", e.ToString());
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+}

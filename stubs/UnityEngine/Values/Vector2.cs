@@ -1,0 +1,105 @@
+// Stand-in for Unity's Vector2: a 2D vector of floats with Unity's operators, helpers and Vector3 conversions.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Vector2 : IEquatable<Vector2>
+    {
+        public float x;
+        public float y;
+
+        public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+        public static Vector2 zero => new Vector2(0f, 0f);
+        public static Vector2 one => new Vector2(1f, 1f);
+        public static Vector2 up => new Vector2(0f, 1f);
+        public static Vector2 down => new Vector2(0f, -1f);
+        public static Vector2 left => new Vector2(-1f, 0f);
+        public static Vector2 right => new Vector2(1f, 0f);
+
+        public float sqrMagnitude => x * x + y * y;
+        public float magnitude => (float)Math.Sqrt(x * x + y * y);
+
+        public Vector2 normalized
+        {
+            get { Vector2 v = this; v.Normalize(); return v; }
+        }
+
+        public void Normalize()
+        {
+            float m = magnitude;
+            if (m > 1e-5f) { x /= m; y /= m; }
+            else { x = 0f; y = 0f; }
+        }
+
+        public void Set(float newX, float newY) { x = newX; y = newY; }
+
+        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+
+        // Unsigned angle in degrees, 0..180.
+        public static float Angle(Vector2 from, Vector2 to)
+        {
+            double d = Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
+            if (d < 1e-15) return 0f;
+            double c = Math.Clamp(Dot(from, to) / d, -1.0, 1.0);
+            return (float)(Math.Acos(c) * (180.0 / Math.PI));
+        }
+
+        // Angle in degrees, positive counter-clockwise from 'from' to 'to'.
+        public static float SignedAngle(Vector2 from, Vector2 to)
+        {
+            float sign = from.x * to.y - from.y * to.x >= 0f ? 1f : -1f;
+            return Angle(from, to) * sign;
+        }
+
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
+
+        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
+        {
+            Vector2 diff = target - current;
+            float dist = diff.magnitude;
+            if (dist <= maxDistanceDelta || dist == 0f) return target;
+            return current + diff / dist * maxDistanceDelta;
+        }
+
+        public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
+        {
+            float sq = vector.sqrMagnitude;
+            if (sq > maxLength * maxLength)
+            {
+                float m = (float)Math.Sqrt(sq);
+                return vector / m * maxLength;
+            }
+            return vector;
+        }
+
+        public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal) => inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
+
+        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+        public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
+        public static Vector2 operator /(Vector2 a, Vector2 b) => new Vector2(a.x / b.x, a.y / b.y);
+        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+
+        // Equal when the difference is shorter than 1e-5.
+        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
+        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+
+        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
+
+        public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
+        public override bool Equals(object obj) => obj is Vector2 v && Equals(v);
+        public override int GetHashCode() => HashCode.Combine(x, y);
+
+        public override string ToString() => ToString("F2");
+        public string ToString(string format) =>
+            "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ")";
+    }
+}
