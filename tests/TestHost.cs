@@ -1,0 +1,38 @@
+// Runs the host as a player would, collecting what it prints; tests run one at a time because the
+// engine stand-in is static.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public sealed class TestHost : IDisposable
+    {
+        public readonly List<string> Output = new List<string>();
+        public readonly GameHost Host;
+        public readonly string PrefsDir;
+
+        public TestHost(string scene = "MainMenu", string prefsDir = null, bool editor = false, string platform = null, int seed = 1)
+        {
+            PrefsDir = prefsDir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Host = new GameHost(new HostOptions { Scene = scene, PrefsDir = PrefsDir, Editor = editor, Platform = platform, Seed = seed }, Output.Add);
+        }
+
+        /// <summary>Runs typed commands, one a line, and returns what they printed.</summary>
+        public List<string> Run(string commands)
+        {
+            int start = Output.Count;
+            foreach (string line in commands.Split('\n')) Host.Execute(line);
+            return Output.Skip(start).ToList();
+        }
+
+        public IEnumerable<string> Errors => Output.Where(l => l.StartsWith("error:"));
+
+        public void Dispose() => Host.Dispose();
+    }
+}
