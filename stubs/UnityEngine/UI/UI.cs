@@ -14,7 +14,11 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg)
         {
-            foreach (Action<T0> call in _listeners.ToArray()) call(arg);
+            foreach (Action<T0> call in _listeners.ToArray())
+            {
+                try { call(arg); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
     }
 }
