@@ -57,6 +57,8 @@ namespace Host
             SceneManager.SceneLoaded += OnSceneLoaded;
             GameScenes.RegisterAll();
             SceneManager.Build(options.Scene);
+            // The player shows the scene's first frame before anyone can click.
+            Step();
         }
 
         void OnLogged(string level, string message) => _output(level == "error" ? "error: " + message : "log: " + message);

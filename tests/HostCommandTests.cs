@@ -39,7 +39,7 @@ namespace Tests
             Assert.Equal(new[] { "no object: Nowhere", "no object: UI/Nowhere", "no method Fly on UI", "inactive object: Hidden",
                 "bad command: send UI SetStageSprite two (The input string 'two' was not in a correct format.)", "unknown command: jump" },
                 host.Run("inspect Nowhere\nsend UI/Nowhere Fly\nsend UI Fly\nsend Hidden Fly\nsend UI SetStageSprite two\njump"));
-            Assert.Contains("frame=1", host.Run("step\nstatus")[0]);
+            Assert.Contains("frame=2", host.Run("step\nstatus")[0]);
         }
     }
 }

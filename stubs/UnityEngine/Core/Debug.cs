@@ -11,7 +11,14 @@ namespace UnityEngine
         public static void Log(object message) => Logged?.Invoke("log", message?.ToString());
         public static void LogWarning(object message) => Logged?.Invoke("warning", message?.ToString());
         public static void LogError(object message) => Logged?.Invoke("error", message?.ToString());
-        public static void LogException(Exception e) => Logged?.Invoke("error", e.ToString());
+        /// <summary>The exception with the game's frames of its stack trace.</summary>
+        public static void LogException(Exception e)
+        {
+            var lines = new System.Collections.Generic.List<string>();
+            foreach (string line in e.ToString().Split('\n'))
+                if (!line.TrimStart().StartsWith("at System.")) lines.Add(line.TrimEnd('\r'));
+            Logged?.Invoke("error", string.Join("\n", lines));
+        }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
     }
