@@ -1,0 +1,21 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class MainSceneTests
+    {
+        [Fact]
+        public void MainSceneRunsTenSecondsWithNoInputAndNoError()
+        {
+            Variables.GameStats.CheckpointID = -1;
+            using var host = new TestHost("SCN_Main");
+            host.Run("wait 10");
+
+            Assert.Empty(host.Errors);
+            Assert.Equal(Variables.StageState.Zygote, GameManager.instance.stageState);
+            Assert.False(Cursor.visible);
+            Assert.Equal(CursorLockMode.Confined, Cursor.lockState);
+        }
+    }
+}
