@@ -58,6 +58,7 @@ namespace UnityEngine.StandIn
         {
             foreach (Component c in go.ComponentList.ToArray())
             {
+                if (enable && c is AudioSource source && source.enabled && source.playOnAwake && source.clip != null) source.Play();
                 if (!(c is MonoBehaviour mb) || c._destroyed) continue;
                 if (!mb._awoken)
                 {
