@@ -46,6 +46,10 @@ namespace Tests
             Assert.Equal("SCN_Main", SceneManager.GetActiveScene().name);
             Assert.Single(host.Output, "audio: SFX_UI_Start on Sound0 [UI]");
             Assert.Single(host.Output, "scene: SCN_Main");
+            host.Run("step");
+            Assert.Equal(Variables.StageState.Zygote, GameManager.instance.stageState);
+            Assert.False(Cursor.visible);
+            Assert.Equal(CursorLockMode.Confined, Cursor.lockState);
             Assert.Empty(host.Errors);
         }
 
