@@ -141,7 +141,7 @@ namespace Tests
         }
 
         // needs SCN_Main + physics
-        [Fact(Skip = "needs SCN_Main + physics")]
+        [Fact]
         public void WormsPanicWhileThePlayerIsNearAndSoundWithinTheirRadius()
         {
             using var host = Start("SCN_Main");
@@ -163,7 +163,7 @@ namespace Tests
         }
 
         // needs SCN_Main + physics
-        [Fact(Skip = "needs SCN_Main + physics")]
+        [Fact]
         public void AnimationSoundPlaysOnlyWithinItsRadiusAndWhenOn()
         {
             using var host = Start("SCN_Main");
@@ -179,7 +179,7 @@ namespace Tests
         }
 
         // needs SCN_Main + physics
-        [Fact(Skip = "needs SCN_Main + physics")]
+        [Fact]
         public void APlayerInEitherZoneIsNearAndTheSideLeftLastIsKept()
         {
             using var host = Start("SCN_Main");

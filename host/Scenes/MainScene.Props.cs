@@ -13,6 +13,8 @@ namespace Host.Scenes
 {
     public static partial class MainScene
     {
+        static partial void AddProps() => BuildProps();
+
         internal static void BuildProps()
         {
             Transform props = Make("Props").transform;
