@@ -17,8 +17,6 @@ namespace UnityEngine.StandIn
         /// <summary>Counts scene loads; objects made before the current load belong to an old scene.</summary>
         public static int SceneGeneration { get; private set; }
 
-        /// <summary>Runs once per fixed step after FixedUpdate (the physics step).</summary>
-        public static event Action PhysicsStep;
         /// <summary>Runs at the end of each frame, after pending destroys (scene switching, input).</summary>
         public static event Action EndOfFrame;
 
@@ -40,6 +38,7 @@ namespace UnityEngine.StandIn
             QuitRequested = false;
             Time.Reset();
             InputFeed.Clear();
+            Physics2D.Reset();
         }
 
         #region Awake and enable
@@ -239,7 +238,7 @@ namespace UnityEngine.StandIn
                 _fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 Broadcast("FixedUpdate", Behaviours());
-                PhysicsStep?.Invoke();
+                Physics2D.Step();
                 Time.deltaTime = frameDelta;
             }
             Time.deltaTime = frameDelta;
