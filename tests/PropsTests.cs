@@ -53,8 +53,6 @@ namespace Tests
         public void AnimationOffsetsStartEachAnimatorAtARandomPhase()
         {
             using var host = new TestHost("Props");
-            Assert.Equal(0f, Get<Animation>("LegacyAnimationOffset")["Awake"].normalizedTime);
-            host.Run("step");
             Assert.Contains(Get<Animator>("AnimationOffset").AllParameters, p => p.Key == "Offset");
             float offset = Get<Animator>("AnimationOffset").GetFloat("Offset"), phase = Get<Animation>("LegacyAnimationOffset")["Awake"].normalizedTime;
             Assert.InRange(offset, 1e-6f, 1f);

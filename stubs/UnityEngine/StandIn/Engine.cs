@@ -29,7 +29,11 @@ namespace UnityEngine.StandIn
         /// <summary>Forgets every object and resets time, input and the loop (a fresh player).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in Objects) go._destroyed = true;
+            foreach (GameObject go in Objects)
+            {
+                go._destroyed = true;
+                foreach (Component c in go.ComponentList) c._destroyed = true;
+            }
             Objects.Clear();
             PendingDestroy.Clear();
             Invokes.Clear();
