@@ -146,8 +146,9 @@ namespace Host.Scenes
                 points[i] = Add<AIWayPoint>(Make("WP" + i, group, at[i].x, at[i].y), "wayPointID", id);
             for (int i = 0; i < at.Length; i++)
             {
+                // A route (not a loop) leads one way: its last point has no neighbour, which ends Orro's chase.
                 var next = new System.Collections.Generic.List<AIWayPoint>();
-                if (loop || i > 0) next.Add(points[(i + at.Length - 1) % at.Length]);
+                if (loop) next.Add(points[(i + at.Length - 1) % at.Length]);
                 if (loop || i < at.Length - 1) next.Add(points[(i + 1) % at.Length]);
                 points[i].neighbours = next.ToArray();
             }
