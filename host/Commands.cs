@@ -119,6 +119,8 @@ namespace Host
                 Messages.Call(c, method, ps.Length == 0 || arg == null ? null : Argument(arg, ps[0].ParameterType));
             }
             if (!found) _output($"no method {method} on {path}");
+            // An event fires within a frame, whose end carries out what it destroyed before the next physics step.
+            Engine.DestroyPending();
         }
 
         /// <summary>A typed word as the parameter's type: a number, true/false, an enum name, text, or an object's name.</summary>

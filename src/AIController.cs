@@ -335,9 +335,8 @@ public class AIController : MonoBehaviour
         {
             if (_aiWayPoints[i].wayPointID == wayPointID)
             {
-                // The angle is measured from this controller's position, not from the position
-                // argument.
-                float angle = Vector2.Angle(direction, (_aiWayPoints[i].transform.position - transform.position).normalized);
+                // The angle is measured from the given position.
+                float angle = Vector2.Angle(direction, (_aiWayPoints[i].transform.position - position).normalized);
                 if (minAngle > angle)
                 {
 
@@ -365,9 +364,8 @@ public class AIController : MonoBehaviour
             // capped at 10 beyond about 316 units.
             totalScore += Mathf.Clamp(distance / 10_000, 0f, 10f);
             
-            // The direction term measures from this controller's position, not from the position
-            // argument.
-            float angleScore = Vector2.Dot(direction, (_aiWayPoints[i].transform.position - transform.position).normalized);
+            // The direction term measures from the given position too.
+            float angleScore = Vector2.Dot(direction, (_aiWayPoints[i].transform.position - position).normalized);
             // Maps the dot from -1..1 to 0..10, weighting alignment as much as the capped
             // distance.
             totalScore += (angleScore + 1) * 5;

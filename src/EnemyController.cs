@@ -301,6 +301,7 @@ public abstract class EnemyController : MonoBehaviour, IAttachable, IFeedable
             return;
 
         GetEaten(something);
+        something.StartEating();
     }
 
     protected virtual void DetectingPlayer(PlayerReceptor receptor)

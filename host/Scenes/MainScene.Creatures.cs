@@ -42,19 +42,19 @@ namespace Host.Scenes
             // Room 2: a Nooty, an Ubb in the lower corner, Notys round (30, -5) for the Ubb to eat.
             NootyKit("Nooty", t, 26f, 5f);
             UbbKit("Ubb", t, 40f, -8f);
-            Spawner<SpawnEnemyRandomInRadius>("NotySpawner", t, 30f, -5f, false, GameTriggers.None, StageState.Morula,
+            Spawner<SpawnEnemyRandomInRadius>("NotySpawner", t, 30f, -5f, false, GameTriggers.None, StageState.Blastocyst,
                 "_enemyType", Creatures.Noty, "_spawnRadius", 3f, "_spawnOnStart", 2, "_maximumSpawned", 3,
                 "_minimumSpawnTime", 2f, "_maximumSpawnTime", 4f);
-            // Room 3: Vobbles once the FourCellWall breaks, a SlitherSucker on the floor.
-            Spawner<SpawnCustomVobblesInPosition>("VobbleSpawner", t, 60f, 0f, true, GameTriggers.FourCellWall, StageState.Blastocyst,
+            // Room 3: two Vobbles, a SlitherSucker on the floor.
+            Spawner<SpawnCustomVobblesInPosition>("VobbleSpawner", t, 60f, 0f, false, GameTriggers.None, StageState.Blastocyst,
                 "_spawnPositions", new[] { new SpawnCustomVobblesInPosition.VobbleData { position = new Vector3(5f, 5f), minimumBodyParts = 1, maximumBodyParts = 3 },
-                    new SpawnCustomVobblesInPosition.VobbleData { position = new Vector3(-5f, -5f), minimumBodyParts = 2, maximumBodyParts = 2 } });
+                    new SpawnCustomVobblesInPosition.VobbleData { position = new Vector3(8f, -6f), minimumBodyParts = 2, maximumBodyParts = 2 } });
             Spawner<SpawnCustomSlithersInPosition>("SlitherSpawner", t, 66f, -11f, false, GameTriggers.None, StageState.Fetus,
-                "_spawnPositions", new[] { new SpawnCustomSlithersInPosition.SlitherData { minimumBodyParts = 3, maximumBodyParts = 5 } });
+                "_spawnPositions", new[] { new SpawnCustomSlithersInPosition.SlitherData { minimumBodyParts = 3, maximumBodyParts = 5, zRotation = 15f } });
             // Room 4: a Gump and a Hasha, a GumpSucker, Ubbles once the MorulaWall breaks.
             GumpKit("Gump", t, 96f, -6f);
             HashaKit("Hasha", t, 90f, 8f);
-            Spawner<SpawnEnemiesInPosition>("GumpSuckerSpawner", t, 84f, 6f, false, GameTriggers.None, StageState.Length,
+            Spawner<SpawnEnemiesInPosition>("GumpSuckerSpawner", t, 82f, -8f, false, GameTriggers.None, StageState.Length,
                 "_spawnPositions", new[] { new SpawnEnemiesInPosition.EnemyPosition { type = Creatures.GumpS } });
             Spawner<SpawnEnemyInRandomPositions>("UbbleSpawner", t, 90f, 0f, true, GameTriggers.MorulaWall, StageState.Blastocyst,
                 "_enemyType", Creatures.Ubble, "_spawnPositions", new[] { new Vector3(-6f, 5f), new Vector3(6f, 5f), new Vector3(0f, -6f) },

@@ -131,6 +131,13 @@ namespace UnityEngine.StandIn
             PendingDestroy.Add(obj);
         }
 
+        /// <summary>Carries out the Destroy calls made so far, as the end of a frame does.</summary>
+        public static void DestroyPending()
+        {
+            foreach (Object obj in PendingDestroy.ToArray()) DestroyNow(obj);
+            PendingDestroy.Clear();
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj == null) return;
@@ -258,8 +265,7 @@ namespace UnityEngine.StandIn
             Coroutines.Tick(Behaviours());
             Broadcast("LateUpdate", Behaviours());
 
-            foreach (Object obj in PendingDestroy.ToArray()) DestroyNow(obj);
-            PendingDestroy.Clear();
+            DestroyPending();
             EndOfFrame?.Invoke();
             InputFeed.EndFrame();
         }
