@@ -9,6 +9,7 @@ namespace UnityEngine.StandIn
     public static class Engine
     {
         static readonly List<GameObject> Objects = new List<GameObject>();
+        static readonly List<GameObject> Loaded = new List<GameObject>();
         static readonly List<Object> PendingDestroy = new List<Object>();
         static readonly List<(MonoBehaviour target, string method, float at)> Invokes = new List<(MonoBehaviour, string, float)>();
         static int _loading;
@@ -24,7 +25,11 @@ namespace UnityEngine.StandIn
 
         public static IEnumerable<GameObject> AllObjects() => Objects.Where(o => !o._destroyed).ToArray();
 
-        internal static void Register(GameObject go) => Objects.Add(go);
+        internal static void Register(GameObject go)
+        {
+            Objects.Add(go);
+            if (_loading > 0) Loaded.Add(go);
+        }
 
         /// <summary>Forgets every object and resets time, input and the loop (a fresh player).</summary>
         public static void Reset()
@@ -36,6 +41,7 @@ namespace UnityEngine.StandIn
             }
             Objects.Clear();
             PendingDestroy.Clear();
+            Loaded.Clear();
             Invokes.Clear();
             _loading = 0;
             _fixedAccumulator = 0f;
@@ -53,7 +59,10 @@ namespace UnityEngine.StandIn
         public static void EndLoad()
         {
             if (--_loading > 0) return;
-            foreach (GameObject go in Objects.ToArray())
+            GameObject[] loaded = Loaded.ToArray();
+            Loaded.Clear();
+            // Only what this load made wakes; objects already in the world had their Awake/OnEnable.
+            foreach (GameObject go in loaded)
                 if (!go._destroyed && go.activeInHierarchy) Wake(go, true);
         }
 
