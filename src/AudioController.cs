@@ -443,7 +443,8 @@ public class AudioController : MonoBehaviour
                 updateDone = updateDone && _currentMusicVolume[i] == _targetMusicVolume[i];
                 _musicMixer.SetFloat(Variables.AudioVariables.ZONE1VOLUMENAMES[i], _currentMusicVolume[i]);
             }
-            yield return null;
+            // Ends in the frame the targets are reached, so a trigger arriving after that starts a new fade.
+            if (!updateDone) yield return null;
         }    
         _updatingZone1Music = false;
     }
@@ -514,7 +515,7 @@ public class AudioController : MonoBehaviour
             _musicMixer.SetFloat(Variables.AudioVariables.ZONE2VOLUMENAMES[0], currentChaseVolume);
             _musicMixer.SetFloat(Variables.AudioVariables.ZONE2VOLUMENAMES[1], currentStealthVolume);
             updateFinished = currentChaseVolume == targetChase && currentStealthVolume == targetStealth;
-            yield return null;
+            if (!updateFinished) yield return null;
         }
 
         // The chase track is stopped only if the final state is not chasing, since the chase may
@@ -631,7 +632,7 @@ public class AudioController : MonoBehaviour
                 updateFinished = updateFinished && _currentAmbVolume[i] == _targetAmbVolume[i];
                 _ambienceMixer.SetFloat(Variables.AudioVariables.AMBIENCEVOLUMENAMES[i], _currentAmbVolume[i]);
             }
-            yield return null;
+            if (!updateFinished) yield return null;
         }
         _updatingAmbience = false;
     }
