@@ -28,6 +28,8 @@ namespace Host.Scenes
 
         public static void Build()
         {
+            // Made first so that GameManager updates before the UI's menus, as the pause menu needs.
+            GameObject manager = Make("GameManager");
             RegisterLayers();
             MakeMixers();
             Level = BuildLevel();
@@ -36,10 +38,11 @@ namespace Host.Scenes
             UI = BuildUI();
             Cameras = BuildCameras(Player.transform);
             Audio = BuildAudio();
-            Manager = Add<GameManager>(Make("GameManager"), "_startFromCheckpoint", false, "_checkpoinNum", 0,
+            Manager = Add<GameManager>(manager, "_startFromCheckpoint", false, "_checkpoinNum", 0,
                 "_levelController", Level, "_aiController", AI, "_uiController", UI,
                 "_playerController", Player, "_cameraController", Cameras, "_audioController", Audio,
                 "_checkpoints", BuildCheckpoints());
+            BuildPaths();
             AddEnemies();
             AddProps();
         }
