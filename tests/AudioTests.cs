@@ -9,16 +9,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>SCN_Main's music, ambience and sound effects, driven by the player's zones and the game's own event calls.</summary>
-    public class AudioTests : System.IDisposable
+    public class AudioTests
     {
-        /// <summary>The events and keys here store checkpoints, which outlive the scene; later tests start fresh.</summary>
-        public void Dispose() => GameStats.CheckpointID = -1;
-
-        static TestHost Start(bool editor = false)
-        {
-            GameStats.CheckpointID = -1;
-            return new TestHost("SCN_Main", editor: editor);
-        }
+        static TestHost Start(bool editor = false) => new TestHost("SCN_Main", editor: editor);
 
         static void MovePlayer(TestHost host, float x, float y)
         {

@@ -8,7 +8,6 @@ namespace Tests
         [Fact]
         public void MainSceneRunsTenSecondsWithNoInputAndNoError()
         {
-            Variables.GameStats.CheckpointID = -1;
             using var host = new TestHost("SCN_Main");
             host.Run("wait 10");
 

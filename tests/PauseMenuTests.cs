@@ -15,7 +15,6 @@ namespace Tests
         [Fact]
         public void EscapePausesAndResumesTheMenuButtonsWorkAndTheEatenOrbEndsPausing()
         {
-            Variables.GameStats.CheckpointID = -1;
             using var host = new TestHost("SCN_Main");
             host.Run("mouse 1400 540\nhold left\nwait 0.5\nkey Escape");
             Vector3 at = MainScene.Player.transform.position;
@@ -47,7 +46,6 @@ namespace Tests
         [Fact]
         public void LeavingForTheMainMenuUnpausesAndQuittingEndsTheGame()
         {
-            Variables.GameStats.CheckpointID = -1;
             using var host = new TestHost("SCN_Main");
             host.Run("key Escape\nsend PauseMenu LoadMainMenu\nstep 2");
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);

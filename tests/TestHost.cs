@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Host;
 using Xunit;
 
@@ -20,7 +21,20 @@ namespace Tests
         public TestHost(string scene = "MainMenu", string prefsDir = null, bool editor = false, string platform = null, int seed = 1)
         {
             PrefsDir = prefsDir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            ResetGameStatics();
             Host = new GameHost(new HostOptions { Scene = scene, PrefsDir = PrefsDir, Editor = editor, Platform = platform, Seed = seed }, Output.Add);
+        }
+
+        /// <summary>Each test is a fresh run of the program: the game's static fields start anew.</summary>
+        static void ResetGameStatics()
+        {
+            foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters) continue;
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                type.TypeInitializer?.Invoke(null, null);
+            }
         }
 
         /// <summary>Runs typed commands, one a line, and returns what they printed.</summary>
