@@ -11,6 +11,7 @@ namespace UnityEngine.StandIn
         static readonly List<GameObject> Objects = new List<GameObject>();
         static readonly List<Object> PendingDestroy = new List<Object>();
         static readonly List<(MonoBehaviour target, string method, float at)> Invokes = new List<(MonoBehaviour, string, float)>();
+        static readonly List<GameObject> Loading = new List<GameObject>();
         static int _loading;
         static float _fixedAccumulator;
 
@@ -24,7 +25,11 @@ namespace UnityEngine.StandIn
 
         public static IEnumerable<GameObject> AllObjects() => Objects.Where(o => !o._destroyed).ToArray();
 
-        internal static void Register(GameObject go) => Objects.Add(go);
+        internal static void Register(GameObject go)
+        {
+            Objects.Add(go);
+            if (_loading > 0) Loading.Add(go);
+        }
 
         /// <summary>Forgets every object and resets time, input and the loop (a fresh player).</summary>
         public static void Reset()
@@ -35,6 +40,7 @@ namespace UnityEngine.StandIn
                 foreach (Component c in go.ComponentList) c._destroyed = true;
             }
             Objects.Clear();
+            Loading.Clear();
             PendingDestroy.Clear();
             Invokes.Clear();
             _loading = 0;
@@ -53,7 +59,10 @@ namespace UnityEngine.StandIn
         public static void EndLoad()
         {
             if (--_loading > 0) return;
-            foreach (GameObject go in Objects.ToArray())
+            // Only the objects this load made: the rest of the world is already awake.
+            GameObject[] made = Loading.ToArray();
+            Loading.Clear();
+            foreach (GameObject go in made)
                 if (!go._destroyed && go.activeInHierarchy) Wake(go, true);
         }
 
