@@ -97,7 +97,7 @@ namespace Host.Scenes
                 handler = Add<WallProximityHandler>(Make("Proximity", go.transform));
                 foreach (bool isInside in new[] { true, false })
                 {
-                    GameObject zone = Box(isInside ? "Inside" : "Outside", handler.transform, isInside ? inside : -inside, 0f, 4f, h, 0, "Untagged", true);
+                    GameObject zone = Box(isInside ? "Inside" : "Outside", handler.transform, isInside ? inside : -inside, 0f, 6f, h, 0, "Untagged", true);
                     Add<WallProximityDetector>(zone, "_proximityHandler", handler, "_isInternal", isInside);
                 }
             }
