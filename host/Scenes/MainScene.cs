@@ -42,6 +42,7 @@ namespace Host.Scenes
                 "_checkpoints", BuildCheckpoints());
             AddEnemies();
             AddProps();
+            BuildEnding();
         }
 
         /// <summary>Hooks for the creatures (under AI) and the props (under Level) of later parts.</summary>

@@ -1,0 +1,275 @@
+using System.Linq;
+using Cinemachine;
+using Host.Scenes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Variables;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The jobs of SCN_Main that a player drives with the mouse, typed into the host.</summary>
+    public class PlayerTests : System.IDisposable
+    {
+        static TestHost Main(bool editor = false, string platform = null)
+        {
+            GameStats.CheckpointID = -1;
+            GameStats.showTutorial = true;
+            return new TestHost("SCN_Main", editor: editor, platform: platform);
+        }
+
+        /// <summary>The stored checkpoint and the tutorial flag are static: a later test starts afresh.</summary>
+        public void Dispose()
+        {
+            GameStats.CheckpointID = -1;
+            GameStats.showTutorial = true;
+        }
+
+        static PlayerController Player => MainScene.Player;
+        static Vector2 Velocity => Player.GetComponent<Rigidbody2D>().velocity;
+        static GameObject Find(string path) => Engine.Find(path);
+        static float Lens => Find("Cameras/VirtualCamera").GetComponent<CinemachineVirtualCamera>().m_Lens.OrthographicSize;
+
+        /// <summary>Puts the player at a place at rest; the next physics step sees it there.</summary>
+        static void Teleport(float x, float y)
+        {
+            Player.transform.position = new Vector3(x, y, 0f);
+            Player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        }
+
+        /// <summary>From rest a short way west of x, a dash east with the pointer far to the right.</summary>
+        static void DashEastInto(TestHost host, float x, float y)
+        {
+            Teleport(x - 3f, y);
+            host.Run("mouse 1900 540\nstep\nclick right\nwait 0.3");
+        }
+
+        [Fact]
+        public void HoldingLeftPushesTowardsThePointerHarderWhenFartherUpToTheCap()
+        {
+            using var host = Main();
+            host.Run("mouse 1037 540\nhold left\nwait 0.1");
+            float near = Velocity.x;
+            Teleport(0f, 0f);
+            host.Run("mouse 1900 540\nwait 0.1");
+            Assert.InRange(Velocity.x, 2.5f * near, 3.5f * near);
+
+            host.Run("wait 1.5");
+            Assert.InRange(Velocity.magnitude, 4.5f, 5f);
+            Assert.Equal(0f, Velocity.y, 3);
+            Transform fetus = Find("Player/Fetus").transform;
+            Assert.True(fetus.localPosition.x < -0.05f, "the fetus drifts against the travel");
+            Assert.Equal(fetus.localPosition, Find("Player/Eyes").transform.localPosition);
+
+            host.Run("release left\nwait 1");
+            Assert.InRange(Velocity.x, 0.5f, 1.5f);
+        }
+
+        [Fact]
+        public void RightButtonDashesSpendsStaminaAndBouncesOffWalls()
+        {
+            using var host = Main();
+            var lines = host.Run("mouse 1900 540\nclick right");
+            Assert.Contains(lines, l => l.StartsWith("audio: SFX_PLR_Dash_0"));
+            Assert.InRange(Velocity.x, 24f, 25f);
+            Assert.True(Find("UI/Cursor/CursorDash").activeSelf);
+            host.Run("wait 0.25");
+            Assert.InRange(Velocity.x, 2.5f, 3f);
+
+            Assert.Contains(host.Run("click right"), l => l.StartsWith("audio: SFX_PLR_Dash_Unavailable"));
+            Assert.Contains(host.Run("wait 3"), l => l.StartsWith("audio: SFX_PLR_Dash_Recharge"));
+            Assert.False(Find("UI/Cursor/CursorDash").activeSelf);
+
+            // Into the divider north of the first door: back at a fifth of the dash speed.
+            DashEastInto(host, 12f, 6f);
+            Assert.InRange(Velocity.x, -5f, -4f);
+            Assert.Contains(host.Output, l => l.StartsWith("audio: SFX_PLR_CollideWallRock"));
+        }
+
+        [Fact]
+        public void OnAndroidTwoTapsInTimeDash()
+        {
+            using var host = Main(platform: "Android");
+            host.Run("mouse 1900 540\ntap\nwait 0.5\ntap");
+            Assert.Equal(0f, Velocity.x);
+            host.Run("wait 0.2\ntap\nstep");
+            Assert.InRange(Velocity.x, 24f, 25f);
+        }
+
+        [Fact]
+        public void GrowingMovesEveryPartOfTheGameOneStageOn()
+        {
+            using var host = Main(editor: true);
+            var lines = host.Run("key Space\nwait 1");
+            Assert.Equal(StageState.FourCell, GameManager.instance.stageState);
+            Assert.Contains("audio: SFX_Player_Evolve_01 on Player [SFX_Player]", lines);
+            Assert.Equal(8f, Lens);
+            Assert.True(Find("Level/Walls/FourCellWall/Signals/Signal").activeSelf);
+            Assert.False(Find("Level/Walls/MorulaWall/Signals/Signal").activeSelf);
+            Assert.Equal(Creatures.FourCell, Player.PlayerType);
+            Assert.Equal(1, Player.GetComponent<Animator>().GetInteger("CellStage"));
+            Assert.Equal(11.5f, Find("Player/FieldOfView").GetComponent<FieldOfView>().viewRadius);
+            Assert.Equal("UI_Stage_4Cell", Find("UI/Info/StageImage").GetComponent<Image>().sprite.name);
+            Assert.Equal(0f, Find("UI/Info/Nutrients/NutrientsFill").transform.localScale.x);
+
+            host.Run("key Space\nkey Space");
+            Assert.Equal(3, GameStats.CheckpointID);
+            Assert.False(Find("Level/Stage6SetDressing").activeSelf);
+            host.Run("key Space");
+            Assert.True(Find("Level/Stage6SetDressing").activeSelf);
+            Assert.False(Find("Level/Walls/Stage6OrroWall").activeSelf);
+
+            host.Run("key Space");
+            GameManager.instance.FeedPlayer(100);
+            Assert.Equal(StageState.Infant, GameManager.instance.stageState);
+            Assert.Equal(PlayerVariables.STAGENUTRIENTS[5] + 100, SceneBuilder.Get<int>(Player, "_nutrients"));
+        }
+
+        [Fact]
+        public void CheckpointsGoOnlyForwardAndAReloadRestoresTheStoredOne()
+        {
+            using var host = Main(editor: true);
+            host.Run("key Space\nkey Space");
+            DashEastInto(host, 74f, 0f);
+            Assert.Equal(2, GameStats.CheckpointID);
+            GameManager.instance.TriggerGameEvent(GameTriggers.FourCellWall);
+            Assert.Equal(2, GameStats.CheckpointID);
+
+            Assert.Contains("scene: SCN_Main", host.Run("send Player EndPlayerDeath\nstep 2"));
+            Assert.Equal(new Vector3(82f, 0f, 0f), Player.transform.position);
+            Assert.Equal(StageState.Morula, GameManager.instance.stageState);
+            Assert.Equal(PlayerVariables.STAGENUTRIENTS[2], SceneBuilder.Get<int>(Player, "_nutrients"));
+            foreach (string wall in new[] { "FourCellWall", "MorulaWall" })
+            {
+                Assert.True(Find($"Level/Walls/{wall}/ArtLocked").activeSelf);
+                Assert.Equal(StageState.Length, SceneBuilder.Get<StageState>(Find("Level/Walls/" + wall).GetComponent<BreakableWall>(), "_breakSinceState"));
+            }
+        }
+
+        [Fact]
+        public void FirstWallFiresItsEventOnceAndFadesTheTutorialForGood()
+        {
+            using var host = Main();
+            Assert.True(Find("Level/Tutorials/TutorialMove").activeSelf);
+            DashEastInto(host, 13f, 0f);
+            Assert.False(Find("Level/Walls/FirstWall").GetComponent<BoxCollider2D>().enabled);
+            Assert.Equal(0, GameStats.CheckpointID);
+            Assert.InRange(Find("Level/Tutorials/TutorialDash").GetComponent<SpriteRenderer>().color.a, 0.1f, 0.9f);
+            host.Run("wait 0.5");
+            Assert.False(Find("Level/Tutorials/TutorialMove").activeSelf);
+
+            host.Run("send Player EndPlayerDeath\nstep 2");
+            Assert.Equal(new Vector3(22f, 0f, 0f), Player.transform.position);
+            Assert.False(Find("Level/Tutorials/TutorialMove").activeSelf);
+
+            // Entering a zone fires its event to every controller, and the zone goes.
+            Teleport(45.5f, -26f);
+            var lines = host.Run("step 2\nwait 1");
+            Assert.Null(Find("Level/Events/ExitOrroCave"));
+            Assert.Equal(4, GameStats.CheckpointID);
+            Assert.Contains(lines, l => l.StartsWith("audio: MUS_OrroStealth"));
+            Assert.Equal(9f, Lens);
+            Assert.Equal(PlayerVariables.STAGEFOV[3], SceneBuilder.Get<float>(Player, "_targetFOVSize"));
+        }
+
+        [Fact]
+        public void ADashBreaksAWallOfTheStageWhichGrowsBackLockedOnceLeftOutward()
+        {
+            using var host = Main(editor: true);
+            host.Run("key Space");
+            GameObject wall = Find("Level/Walls/FourCellWall");
+            var nodes = SceneBuilder.Get<System.Collections.Generic.List<Node>>(wall.GetComponent<BreakableWall>(), "_collidingNodes");
+            Assert.NotEmpty(nodes);
+            DashEastInto(host, 75f, 0f);
+            Assert.True(Find("Level/Walls/MorulaWall").GetComponent<BoxCollider2D>().enabled, "Morula's wall is not for a 4-cell");
+
+            host.Run("wait 3");
+            DashEastInto(host, 43f, 0f);
+            Assert.Contains(host.Output, l => l.StartsWith("audio: SFX_AMB_WallStoneBreak"));
+            Assert.False(wall.GetComponent<BoxCollider2D>().enabled);
+            Assert.False(Find("Level/Walls/FourCellWall/Art").activeSelf);
+            Assert.True(Find("Level/Walls/FourCellWall/Particles").activeSelf);
+            Assert.All(nodes, n => Assert.True(n.Walkable));
+            Assert.Equal(1, GameStats.CheckpointID);
+
+            host.Run("hold left\nwait 2.5\nrelease left\nwait 0.5");
+            Assert.True(Player.transform.position.x > 51f);
+            Assert.True(wall.GetComponent<BoxCollider2D>().enabled);
+            Assert.True(Find("Level/Walls/FourCellWall/ArtLocked").activeSelf);
+            Assert.All(nodes, n => Assert.False(n.Walkable));
+            host.Run("wait 3");
+            DashEastInto(host, 46f, 0f);
+            Assert.True(wall.GetComponent<BoxCollider2D>().enabled, "a locked wall stays");
+
+            // The Orro wall's regenerate event grows it back at once.
+            BreakableWall orroWall = Find("Level/Walls/OrroWall").GetComponent<BreakableWall>();
+            orroWall.TryBreakWall(StageState.Blastocyst);
+            host.Run("step");
+            Teleport(90f, -17f);
+            host.Run("step 2\nwait 0.5");
+            Assert.True(orroWall.GetComponent<BoxCollider2D>().enabled);
+        }
+
+        [Fact]
+        public void TheCameraFollowsThePlayerZoomsOnCaveEventsAndScrollsTheParallax()
+        {
+            using var host = Main();
+            Teleport(90f, -17f);
+            host.Run("step 2");
+            Assert.Equal(7f, Lens);
+            GameManager.instance.TriggerGameEvent(GameTriggers.NurseryWall);
+            host.Run("wait 0.5");
+            Assert.InRange(Lens, 9.4f, 9.7f);
+            host.Run("wait 0.6");
+            Assert.Equal(12f, Lens);
+            Assert.Equal(12f, Camera.main.orthographicSize);
+            Assert.Equal(new Vector2(90f, -17f), (Vector2)Camera.main.transform.position);
+
+            Transform background = Find("Cameras/Parallax/Background").transform;
+            Assert.Equal(new Vector2(72f, -13.6f), (Vector2)background.position);
+            Teleport(330f, 0f);
+            host.Run("step 2");
+            Assert.Equal(264f, background.position.x, 3);
+            host.Run("step 2");
+            Assert.Equal(64f + 264f, background.position.x, 3);
+        }
+
+        [Fact]
+        public void TouchingTheOrbEndsTheGameAndTheCreditsGoToTheMenu()
+        {
+            using var host = Main();
+            GameStats.CheckpointID = 6;
+            Teleport(-59f, -26f);
+            var lines = host.Run("step 2");
+            Assert.Equal(-1, GameStats.CheckpointID);
+            Assert.True(Find("Level/EndingOrb").transform.localScale.x < 1f);
+            lines = host.Run("wait 1");
+            Assert.Null(Find("Level/EndingOrb"));
+            Assert.False(Find("UI/Info").activeSelf);
+            Assert.False(Find("Audio/Music/Zone5Sibling").GetComponent<AudioSource>().isPlaying);
+            Assert.All(Find("Audio/Ambience").GetComponents<AudioSource>(), a => Assert.False(a.isPlaying));
+            Assert.Contains(lines, l => l.StartsWith("audio: Ripping_SFX"));
+            Assert.DoesNotContain("scene: EndingScene", host.Run("wait 4.3"));
+            Assert.Contains("scene: EndingScene", host.Run("wait 0.3"));
+            Assert.Contains("scene: MainMenu", host.Run("activate EndCredits\nstep"));
+        }
+
+        [Fact]
+        public void EditorKeysRestartAtCheckpointsGrowAndMuteTheMixerBuses()
+        {
+            using var host = Main(editor: true);
+            Assert.Contains("scene: SCN_Main", host.Run("key Alpha3\nstep"));
+            Assert.Equal(new Vector3(82f, 0f, 0f), Player.transform.position);
+            Assert.Equal(StageState.Morula, GameManager.instance.stageState);
+            host.Run("key Space");
+            Assert.Equal(StageState.Blastocyst, GameManager.instance.stageState);
+
+            host.Run("key Z\nkey X\nkey C");
+            Assert.Contains("mixer MasterMixer: EnvironmentVolume=-80, MusicVolume=-80, SFXVolume=-80", host.Run("mixer MasterMixer"));
+            host.Run("key Z\nkey X\nkey C");
+            Assert.Contains("mixer MasterMixer: EnvironmentVolume=-10, MusicVolume=0, SFXVolume=10", host.Run("mixer MasterMixer"));
+        }
+    }
+}
