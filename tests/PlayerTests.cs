@@ -1,8 +1,6 @@
-using System.Linq;
 using Cinemachine;
 using Host.Scenes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Variables;
@@ -39,7 +37,7 @@ namespace Tests
             Player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
         }
 
-        /// <summary>From rest a short way west of x, a dash east with the pointer far to the right.</summary>
+        /// <summary>From rest 3 units west of (x, y), a dash east with the pointer far to the right.</summary>
         static void DashEastInto(TestHost host, float x, float y)
         {
             Teleport(x - 3f, y);
@@ -114,7 +112,10 @@ namespace Tests
             Assert.Equal("UI_Stage_4Cell", Find("UI/Info/StageImage").GetComponent<Image>().sprite.name);
             Assert.Equal(0f, Find("UI/Info/Nutrients/NutrientsFill").transform.localScale.x);
 
-            host.Run("key Space\nkey Space");
+            Assert.NotNull(Find("AI/NotySpawner"));
+            host.Run("key Space");
+            Assert.Null(Find("AI/NotySpawner"));
+            host.Run("key Space");
             Assert.Equal(3, GameStats.CheckpointID);
             Assert.False(Find("Level/Stage6SetDressing").activeSelf);
             host.Run("key Space");
@@ -146,6 +147,11 @@ namespace Tests
                 Assert.True(Find($"Level/Walls/{wall}/ArtLocked").activeSelf);
                 Assert.Equal(StageState.Length, SceneBuilder.Get<StageState>(Find("Level/Walls/" + wall).GetComponent<BreakableWall>(), "_breakSinceState"));
             }
+
+            // Checkpoint 4 sets Orro at its stage 4 spawn and silences the first zone's music.
+            host.Run("key Alpha5\nstep");
+            Assert.Equal(new Vector2(60f, -26f), (Vector2)Find("AI/MainOrro").transform.position);
+            Assert.False(Find("Audio/Music/Zone1Base").GetComponent<AudioSource>().isPlaying);
         }
 
         [Fact]
@@ -270,6 +276,68 @@ namespace Tests
             Assert.Contains("mixer MasterMixer: EnvironmentVolume=-80, MusicVolume=-80, SFXVolume=-80", host.Run("mixer MasterMixer"));
             host.Run("key Z\nkey X\nkey C");
             Assert.Contains("mixer MasterMixer: EnvironmentVolume=-10, MusicVolume=0, SFXVolume=10", host.Run("mixer MasterMixer"));
+        }
+
+        [Fact]
+        public void TouchingACreatureOfTheStagePullsItInAndFeedsThePlayer()
+        {
+            using var host = Main();
+            SceneBuilder.Set(Player, "_playerStamina", 50f, "_staminaIdleCountdown", 10f);
+            Vector3 noty = Find("AI/Noty").transform.position;
+            Teleport(noty.x - 0.9f, noty.y);
+            var lines = host.Run("wait 1");
+            Assert.Null(Find("AI/Noty"));
+            Assert.Contains(lines, l => l.StartsWith("audio: Player_Eat_Small"));
+            Assert.Equal(2, SceneBuilder.Get<int>(Player, "_nutrients"));
+            Assert.Equal(60f, SceneBuilder.Get<float>(Player, "_playerStamina"));
+            Assert.True(Player.GetComponent<Animator>().IsTriggerSet("Eat"));
+            Assert.Equal(2f / 12f, Find("UI/Info/Nutrients/NutrientsFill").transform.localScale.x, 3);
+
+            // A Zygote is too young for its sibling.
+            Vector3 sibling = Find("AI/ZygoteSibling").transform.position;
+            Teleport(sibling.x + 0.9f, sibling.y);
+            host.Run("wait 1");
+            Assert.NotNull(Find("AI/ZygoteSibling"));
+            Assert.Equal(2, SceneBuilder.Get<int>(Player, "_nutrients"));
+        }
+
+        [Fact]
+        public void AHitPushesAwayASecondInDangerKillsAndDeathReloads()
+        {
+            using var host = Main(editor: true);
+            host.Run("mouse 1900 540\nclick right");
+            Transform gump = Find("AI/Gump").transform;
+            Teleport(gump.position.x - 1.1f, gump.position.y);
+            host.Run("step 2");
+            Assert.True(Velocity.x < -8f, "pushed away from the Gump");
+            Assert.Equal(100f, SceneBuilder.Get<float>(Player, "_playerStamina"));
+            Assert.True(SceneBuilder.Get<bool>(Player, "_isInvincible") && SceneBuilder.Get<bool>(Player, "_isInDanger"));
+            Assert.Equal(PlayerVariables.FOVMULTIPLIERDANGER, SceneBuilder.Get<float>(Player, "_targetMultiplierFOVSize"));
+            Material shadow = Find("Player/Shadow").GetComponent<SpriteRenderer>().material;
+            Color flash = shadow.color;
+            host.Run("wait 0.3");
+            Assert.NotEqual(flash, shadow.color);
+
+            host.Run("wait 1");
+            Assert.False(SceneBuilder.Get<bool>(Player, "_isInvincible"));
+            Teleport(gump.position.x - 1.1f, gump.position.y);
+            host.Run("step 2");
+            Assert.Equal(MainScene.DeadLayer, Find("Player/Receptor").layer);
+            Animator animator = Player.GetComponent<Animator>();
+            Assert.False(animator.GetBool("IsAlive"));
+            Assert.True(animator.IsTriggerSet("Death"));
+            host.Run("wait 1");
+            Assert.Equal(0f, Find("Player/FieldOfView").GetComponent<FieldOfView>().viewRadius);
+            Assert.Contains("scene: SCN_Main", host.Run("send Player EndPlayerDeath\nstep 2"));
+            Assert.Equal(Vector3.zero, Player.transform.position);
+
+            // Past the Gump's last stage its touch does nothing to the player.
+            host.Run("key Space\nkey Space\nkey Space\nkey Space");
+            gump = Find("AI/Gump").transform;
+            Teleport(gump.position.x - 1.1f, gump.position.y);
+            host.Run("step 2");
+            Assert.False(SceneBuilder.Get<bool>(Player, "_isInDanger"));
+            Assert.True(Velocity.magnitude < 1f);
         }
     }
 }
