@@ -45,6 +45,7 @@ namespace Host.Scenes
             BuildPaths();
             AddEnemies();
             AddProps();
+            BuildEnding();
         }
 
         /// <summary>Hooks for the creatures (under AI) and the props (under Level) of later parts.</summary>
