@@ -9,21 +9,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The jobs of SCN_Main that a player drives with the mouse, typed into the host.</summary>
-    public class PlayerTests : System.IDisposable
+    public class PlayerTests
     {
-        static TestHost Main(bool editor = false, string platform = null)
-        {
-            GameStats.CheckpointID = -1;
-            GameStats.showTutorial = true;
-            return new TestHost("SCN_Main", editor: editor, platform: platform);
-        }
-
-        /// <summary>The stored checkpoint and the tutorial flag are static: a later test starts afresh.</summary>
-        public void Dispose()
-        {
-            GameStats.CheckpointID = -1;
-            GameStats.showTutorial = true;
-        }
+        static TestHost Main(bool editor = false, string platform = null) => new TestHost("SCN_Main", editor: editor, platform: platform);
 
         static PlayerController Player => MainScene.Player;
         static Vector2 Velocity => Player.GetComponent<Rigidbody2D>().velocity;

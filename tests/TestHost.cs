@@ -25,16 +25,20 @@ namespace Tests
             Host = new GameHost(new HostOptions { Scene = scene, PrefsDir = PrefsDir, Editor = editor, Platform = platform, Seed = seed }, Output.Add);
         }
 
-        /// <summary>Each test is a fresh run of the program: the game's static fields start anew.</summary>
+        static Dictionary<FieldInfo, object> _initialStatics;
+
+        /// <summary>Each test is a fresh run of the program: the game's static fields get back the values they started with.</summary>
         static void ResetGameStatics()
         {
-            foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+            if (_initialStatics == null)
             {
-                if (type.ContainsGenericParameters) continue;
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                type.TypeInitializer?.Invoke(null, null);
+                _initialStatics = new Dictionary<FieldInfo, object>();
+                foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+                    if (!type.ContainsGenericParameters)
+                        foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                            if (!f.IsLiteral && !f.IsInitOnly) _initialStatics[f] = f.GetValue(null);
             }
+            foreach (var pair in _initialStatics) pair.Key.SetValue(null, pair.Value);
         }
 
         /// <summary>Runs typed commands, one a line, and returns what they printed.</summary>
