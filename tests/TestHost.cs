@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Host;
 using Xunit;
 
@@ -20,7 +21,24 @@ namespace Tests
         public TestHost(string scene = "MainMenu", string prefsDir = null, bool editor = false, string platform = null, int seed = 1)
         {
             PrefsDir = prefsDir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            ResetGameStatics();
             Host = new GameHost(new HostOptions { Scene = scene, PrefsDir = PrefsDir, Editor = editor, Platform = platform, Seed = seed }, Output.Add);
+        }
+
+        static Dictionary<FieldInfo, object> _initialStatics;
+
+        /// <summary>Each test is a fresh run of the program: the game's static fields get back the values they started with.</summary>
+        static void ResetGameStatics()
+        {
+            if (_initialStatics == null)
+            {
+                _initialStatics = new Dictionary<FieldInfo, object>();
+                foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+                    if (!type.ContainsGenericParameters)
+                        foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                            if (!f.IsLiteral && !f.IsInitOnly) _initialStatics[f] = f.GetValue(null);
+            }
+            foreach (var pair in _initialStatics) pair.Key.SetValue(null, pair.Value);
         }
 
         /// <summary>Runs typed commands, one a line, and returns what they printed.</summary>
