@@ -12,14 +12,14 @@ using static Host.Scenes.MainScene;
 namespace Tests
 {
     /// <summary>SCN_Main's creatures and spawners (MainScene.Creatures.cs), run through the host.</summary>
-    public class CreatureTests : System.IDisposable
+    public class CreatureTests
     {
-        public void Dispose() => GameStats.CheckpointID = -1;
-
+        /// <summary>SCN_Main, restarted at a checkpoint by the editor's key for it.</summary>
         static TestHost Start(int checkpoint = -1, bool editor = false)
         {
-            GameStats.CheckpointID = checkpoint;
-            return new TestHost("SCN_Main", editor: editor);
+            var host = new TestHost("SCN_Main", editor: editor || checkpoint >= 0);
+            if (checkpoint >= 0) host.Run($"key Alpha{checkpoint + 1}\nstep");
+            return host;
         }
 
         static GameObject Obj(string path) => GameHost.FindObject(path);
@@ -58,7 +58,7 @@ namespace Tests
         [Fact]
         public void EatenCreaturesAreDrawnInAndBurstPartByPart()
         {
-            using var host = Start(2);
+            using var host = Start(editor: true);
             var spawner = Part<SpawnEnemyRandomInRadius>("AI/NotySpawner");
             int spawned = Field<int>(spawner, "_spawnedEnemies");
             NotyController noty = Part<NotyController>("NotyTemplate(Clone)");
@@ -68,6 +68,7 @@ namespace Tests
             Assert.True(noty == null);
             Assert.Equal(spawned - 1, Field<int>(spawner, "_spawnedEnemies"));
 
+            host.Run("key Space\nkey Space");
             VobbleController vobble = All<VobbleController>()[0];
             Transform[] parts = Field<Transform[]>(vobble, "_vobbleBody");
             int nutrients = Field<int>(Player, "_nutrients");
@@ -102,7 +103,8 @@ namespace Tests
             Animator animator = Part<Animator>("AI/Nooty/Body");
             var turns = Enumerable.Range(0, 80).Select(i => host.Run("wait 0.1") != null && Field<bool>(nooty, "_isRandomMoving")).ToArray();
             Assert.True(turns.Contains(true) && turns.Contains(false) && animator.IsTriggerSet("Blink"));
-            Put(host, Player, nooty.transform.position.x + 3f, nooty.transform.position.y, 30);
+            Put(host, nooty, 26f, 0f);
+            Put(host, Player, 29f, 0f, 30);
             Assert.True(animator.GetBool("Surprised") && V(nooty).x < -1f && Vector2.Dot(nooty.transform.right, -V(nooty).normalized) > 0.9f);
 
             // The Zygote sibling fears only bigger stages: it stays by a Zygote and flees a FourCell.

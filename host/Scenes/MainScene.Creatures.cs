@@ -42,7 +42,7 @@ namespace Host.Scenes
             // Room 2: a Nooty, an Ubb in the lower corner, Notys round (30, -5) for the Ubb to eat.
             NootyKit("Nooty", t, 26f, 5f);
             UbbKit("Ubb", t, 40f, -8f);
-            Spawner<SpawnEnemyRandomInRadius>("NotySpawner", t, 30f, -5f, false, GameTriggers.None, StageState.Blastocyst,
+            Spawner<SpawnEnemyRandomInRadius>("NotySpawner", t, 30f, -5f, false, GameTriggers.None, StageState.Morula,
                 "_enemyType", Creatures.Noty, "_spawnRadius", 3f, "_spawnOnStart", 2, "_maximumSpawned", 3,
                 "_minimumSpawnTime", 2f, "_maximumSpawnTime", 4f);
             // Room 3: two Vobbles, a SlitherSucker on the floor.
