@@ -200,7 +200,10 @@ namespace Host.Scenes
                 "_feedSinceState", StageState.Blastocyst, "_isBig", true, "_nutrients", 20, "_creatureType", Creatures.Gump);
         }
 
-        /// <summary>GumpSucker: a Gump with two sucker eyes (small SlitherSuckers) and two plain eyes in their places.</summary>
+        /// <summary>
+        /// GumpSucker: a Gump with two sucker eyes (small SlitherSuckers) and two plain eyes in their
+        /// places. Only spawned: placed in the level, AIController.Init would start its eyes twice.
+        /// </summary>
         internal static GumpSuckerController GumpSuckerKit(string name, Transform parent, float x, float y)
         {
             GameObject go = Root(name, parent, x, y, 0f);
