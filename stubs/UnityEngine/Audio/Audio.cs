@@ -60,7 +60,6 @@ namespace UnityEngine
             _offset = 0f;
         }
 
-        public void Pause() => Stop();
     }
 }
 

@@ -20,13 +20,8 @@ namespace UnityEngine
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
-
-        public void SendMessage(string methodName, object value = null) => Messages.Send(_gameObject, methodName, value);
 
         /// <summary>Runs when the component is added to its object (before Awake).</summary>
         internal virtual void OnAttached() { }
@@ -66,12 +61,6 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = Messages.Find(GetType(), methodName);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine == null) return;
@@ -79,20 +68,10 @@ namespace UnityEngine
             _coroutines.Remove(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in _coroutines.ToArray())
-                if (co.Root == routine) StopCoroutine(co);
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in _coroutines) co.Stop();
             _coroutines.Clear();
         }
-
-        public void Invoke(string methodName, float time) => Engine.InvokeLater(this, methodName, time);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
         public static event Action<string, string> Logged;
 
         public static void Log(object message) => Logged?.Invoke("log", message?.ToString());
-        public static void LogWarning(object message) => Logged?.Invoke("warning", message?.ToString());
         public static void LogError(object message) => Logged?.Invoke("error", message?.ToString());
         /// <summary>The exception with the game's frames of its stack trace.</summary>
         public static void LogException(Exception e)
@@ -19,8 +18,6 @@ namespace UnityEngine
                 if (!line.TrimStart().StartsWith("at System.")) lines.Add(line.TrimEnd('\r'));
             Logged?.Invoke("error", string.Join("\n", lines));
         }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
     }
 
     public static class Gizmos
@@ -30,7 +27,5 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

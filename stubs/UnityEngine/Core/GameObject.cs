@@ -29,11 +29,6 @@ namespace UnityEngine
             Engine.Register(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         public Transform transform => _transform;
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
@@ -89,12 +84,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => ComponentList.Where(Live).OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>()
@@ -129,13 +118,5 @@ namespace UnityEngine
             return default;
         }
 
-        public void SendMessage(string methodName, object value = null) => Messages.Send(this, methodName, value);
-
-        public static GameObject Find(string name) => Engine.Find(name);
-
-        public static GameObject FindWithTag(string tag)
-            => Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 }

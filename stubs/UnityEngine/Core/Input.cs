@@ -24,7 +24,6 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition => InputFeed.MousePosition;
         public static bool GetKeyDown(KeyCode key) => InputFeed.KeysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => InputFeed.KeysDown.Contains(key);
         public static bool GetMouseButton(int button) => InputFeed.ButtonsHeld.Contains(button);
         public static bool GetMouseButtonDown(int button) => InputFeed.ButtonsDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => InputFeed.ButtonsUp.Contains(button);

@@ -44,24 +44,11 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Engine.QueueDestroy(obj);
 
-        public static void Destroy(Object obj, float t) => Engine.QueueDestroy(obj);
-
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-
-        public static T Instantiate<T>(T original) where T : Object
-            => (T)Cloner.Instantiate(original, null, null, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-            => (T)Cloner.Instantiate(original, null, null, parent);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)Cloner.Instantiate(original, position, rotation, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
             => (T)Cloner.Instantiate(original, position, rotation, parent);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-            => Cloner.Instantiate(original, position, rotation, null);
 
         public static T FindObjectOfType<T>() where T : Object
         {
@@ -73,10 +60,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static void DontDestroyOnLoad(Object target) { }
     }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
 }

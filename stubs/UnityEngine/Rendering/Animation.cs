@@ -13,13 +13,10 @@ namespace UnityEngine
         public string CurrentState { get; private set; } = "";
         public int CurrentLayer { get; private set; }
 
-        public float speed { get; set; } = 1f;
-
         public void SetBool(string name, bool value) => Parameters[name] = value;
         public void SetFloat(string name, float value) => Parameters[name] = value;
         public void SetInteger(string name, int value) => Parameters[name] = value;
         public void SetTrigger(string name) => Triggers.Add(name);
-        public void ResetTrigger(string name) => Triggers.Remove(name);
 
         public bool GetBool(string name) => Parameters.TryGetValue(name, out object v) && v is bool b && b;
         public float GetFloat(string name) => Parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
@@ -42,7 +39,6 @@ namespace UnityEngine
     {
         public string name;
         public float normalizedTime;
-        public float speed = 1f;
     }
 
     public class Animation : Behaviour

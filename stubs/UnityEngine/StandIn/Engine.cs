@@ -11,7 +11,6 @@ namespace UnityEngine.StandIn
         static readonly List<GameObject> Objects = new List<GameObject>();
         static readonly List<GameObject> Loaded = new List<GameObject>();
         static readonly List<Object> PendingDestroy = new List<Object>();
-        static readonly List<(MonoBehaviour target, string method, float at)> Invokes = new List<(MonoBehaviour, string, float)>();
         static int _loading;
         static float _fixedAccumulator;
 
@@ -42,7 +41,6 @@ namespace UnityEngine.StandIn
             Objects.Clear();
             PendingDestroy.Clear();
             Loaded.Clear();
-            Invokes.Clear();
             _loading = 0;
             _fixedAccumulator = 0f;
             QuitRequested = false;
@@ -195,13 +193,9 @@ namespace UnityEngine.StandIn
             foreach (GameObject go in Objects.Where(o => o.transform.parent == null).ToArray()) DestroyGameObject(go);
             SceneGeneration++;
             _fixedAccumulator = 0f;
-            Invokes.Clear();
         }
 
         #endregion
-
-        internal static void InvokeLater(MonoBehaviour target, string method, float delay)
-            => Invokes.Add((target, method, Time.time + delay));
 
         public static GameObject Find(string path)
         {
@@ -265,12 +259,6 @@ namespace UnityEngine.StandIn
             Time.deltaTime = frameDelta;
 
             Broadcast("Update", Behaviours());
-            foreach (var inv in Invokes.ToArray())
-            {
-                if (Time.time < inv.at) continue;
-                Invokes.Remove(inv);
-                if (inv.target) Messages.Call(inv.target, inv.method);
-            }
             Coroutines.Tick(Behaviours());
             Broadcast("LateUpdate", Behaviours());
 

@@ -35,17 +35,6 @@ namespace UnityEngine
         }
 
         // A mask with the bits of the named layers; unknown names are skipped.
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
 
         public override string ToString() => m_Mask.ToString();
     }

@@ -17,7 +17,6 @@ namespace UnityEngine.StandIn
         }
 
         // Forgets every registered layer (Unity's built-in layers stay).
-        public static void Clear() => registered.Clear();
 
         internal static bool TryGetIndex(string name, out int index) => registered.TryGetValue(name, out index);
 

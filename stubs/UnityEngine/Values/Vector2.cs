@@ -33,7 +33,6 @@ namespace UnityEngine
             else { x = 0f; y = 0f; }
         }
 
-        public void Set(float newX, float newY) { x = newX; y = newY; }
 
         public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
@@ -45,13 +44,6 @@ namespace UnityEngine
             if (d < 1e-15) return 0f;
             double c = Math.Clamp(Dot(from, to) / d, -1.0, 1.0);
             return (float)(Math.Acos(c) * (180.0 / Math.PI));
-        }
-
-        // Angle in degrees, positive counter-clockwise from 'from' to 'to'.
-        public static float SignedAngle(Vector2 from, Vector2 to)
-        {
-            float sign = from.x * to.y - from.y * to.x >= 0f ? 1f : -1f;
-            return Angle(from, to) * sign;
         }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -81,8 +73,6 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-        public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-        public static Vector2 operator /(Vector2 a, Vector2 b) => new Vector2(a.x / b.x, a.y / b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
