@@ -37,36 +37,16 @@ namespace UnityEngine
         public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
-        // Unsigned angle in degrees, 0..180.
-        public static float Angle(Vector2 from, Vector2 to)
-        {
-            double d = Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
-            if (d < 1e-15) return 0f;
-            double c = Math.Clamp(Dot(from, to) / d, -1.0, 1.0);
-            return (float)(Math.Acos(c) * (180.0 / Math.PI));
-        }
+        // The 2D forms are the 3D ones with z = 0.
+        public static float Angle(Vector2 from, Vector2 to) => Vector3.Angle(from, to);
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 
         public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            Vector2 diff = target - current;
-            float dist = diff.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f) return target;
-            return current + diff / dist * maxDistanceDelta;
-        }
+            => Vector3.MoveTowards(current, target, maxDistanceDelta);
 
-        public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
-        {
-            float sq = vector.sqrMagnitude;
-            if (sq > maxLength * maxLength)
-            {
-                float m = (float)Math.Sqrt(sq);
-                return vector / m * maxLength;
-            }
-            return vector;
-        }
+        public static Vector2 ClampMagnitude(Vector2 vector, float maxLength) => Vector3.ClampMagnitude(vector, maxLength);
 
         public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal) => inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
 
