@@ -29,6 +29,12 @@ namespace Host
             string[] words = Regex.Matches(line, "\"([^\"]*)\"|\\S+")
                 .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             if (words.Length == 0 || Ended) return;
+            // A loaded scene's first frame runs every Start before input or a UI event reaches its objects.
+            if (_sceneLoaded)
+            {
+                _sceneLoaded = false;
+                Engine.BeginFrame();
+            }
             try
             {
                 switch (words[0])
@@ -71,6 +77,8 @@ namespace Host
             {
                 _output("bad command: " + line.Trim() + " (" + e.Message + ")");
             }
+            // Application.Quit from a UI event (the menu's Quit) closes the player as well.
+            if (Engine.QuitRequested) Quit();
         }
 
         static int Button(string name) => name == "left" ? 0 : name == "right" ? 1 : throw new ArgumentException("button is left or right");

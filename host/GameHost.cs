@@ -25,7 +25,11 @@ namespace Host
             {
                 switch (args[i])
                 {
-                    case "--scene": o.Scene = args[++i]; break;
+                    case "--scene":
+                        o.Scene = args[++i];
+                        if (Array.IndexOf(GameScenes.Names, o.Scene) < 0)
+                            throw new ArgumentException($"unknown scene {o.Scene} (scenes: {string.Join(", ", GameScenes.Names)})");
+                        break;
                     case "--editor": o.Editor = true; break;
                     case "--platform": o.Platform = args[++i]; break;
                     case "--seed": o.Seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
@@ -42,6 +46,9 @@ namespace Host
         readonly Action<string> _output;
 
         public bool Ended { get; private set; }
+
+        /// <summary>A scene was built since the last command; its Start calls are due before the next one.</summary>
+        bool _sceneLoaded;
 
         public GameHost(HostOptions options, Action<string> output)
         {
@@ -63,7 +70,11 @@ namespace Host
 
         void OnLogged(string level, string message) => _output(level == "error" ? "error: " + message : "log: " + message);
         void OnPlayed(string line) => _output("audio: " + line);
-        void OnSceneLoaded(string name) => _output("scene: " + name);
+        void OnSceneLoaded(string name)
+        {
+            _output("scene: " + name);
+            _sceneLoaded = true;
+        }
 
         public void Dispose()
         {
@@ -84,7 +95,8 @@ namespace Host
 
         public void Wait(float seconds) => Step(Mathf.CeilToInt(seconds / Time.FrameLength - 1e-3f));
 
-        void Quit()
+        /// <summary>Ends as closing the player does: the scene's objects are destroyed and the prefs stored.</summary>
+        public void Quit()
         {
             if (Ended) return;
             Ended = true;

@@ -5,6 +5,8 @@ namespace Host.Scenes
 {
     public static class GameScenes
     {
+        public static readonly string[] Names = { "MainMenu", "SCN_Main", "EndingScene" };
+
         public static void RegisterAll()
         {
             SceneManager.Register("MainMenu", MainMenuScene.Build);

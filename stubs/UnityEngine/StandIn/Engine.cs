@@ -13,6 +13,7 @@ namespace UnityEngine.StandIn
         static readonly List<Object> PendingDestroy = new List<Object>();
         static int _loading;
         static float _fixedAccumulator;
+        static bool _frameBegun;
 
         /// <summary>Counts scene loads; objects made before the current load belong to an old scene.</summary>
         public static int SceneGeneration { get; private set; }
@@ -43,6 +44,7 @@ namespace UnityEngine.StandIn
             Loaded.Clear();
             _loading = 0;
             _fixedAccumulator = 0f;
+            _frameBegun = false;
             QuitRequested = false;
             Time.Reset();
             InputFeed.Clear();
@@ -234,17 +236,28 @@ namespace UnityEngine.StandIn
                     Messages.Call(mb, message);
         }
 
-        /// <summary>One frame of 1/60 s unscaled.</summary>
-        public static void Step()
+        /// <summary>
+        /// Opens the next frame: the clock moves on and every active, enabled behaviour that has not had
+        /// its Start gets it, before the frame's input, UI events and Update. Step carries on a frame opened here.
+        /// </summary>
+        public static void BeginFrame()
         {
+            if (_frameBegun) return;
+            _frameBegun = true;
             Time.BeginFrame();
-
             foreach (MonoBehaviour mb in Behaviours())
             {
                 if (mb._started || mb._destroyed || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
                 mb._started = true;
                 Messages.Call(mb, "Start");
             }
+        }
+
+        /// <summary>One frame of 1/60 s unscaled.</summary>
+        public static void Step()
+        {
+            BeginFrame();
+            _frameBegun = false;
 
             _fixedAccumulator += Time.deltaTime;
             float frameDelta = Time.deltaTime;
