@@ -97,7 +97,7 @@ namespace Host
                 case Toggle t: return new[] { "isOn=" + Value(t.isOn) };
                 case Collider2D col: return new[] { "enabled=" + Value(col.enabled), "isTrigger=" + Value(col.isTrigger) };
                 case AudioSource a:
-                    return new[] { "clip=" + Value(a.clip), "isPlaying=" + Value(a.isPlaying), "volume=" + Num(a.volume), "loop=" + Value(a.loop), "group=" + Value(a.outputAudioMixerGroup) };
+                    return new[] { "clip=" + Value(a.clip), "isPlaying=" + Value(a.isPlaying), "time=" + Num(a.time), "volume=" + Num(a.volume), "loop=" + Value(a.loop), "group=" + Value(a.outputAudioMixerGroup) };
                 case Rigidbody2D rb: return new[] { "velocity=" + rb.velocity, "angularVelocity=" + Num(rb.angularVelocity) };
                 case Camera cam: return new[] { "orthographicSize=" + Num(cam.orthographicSize) };
             }

@@ -90,7 +90,7 @@ namespace Tests
         [Fact]
         public void ChaseMusicCrossfadesWithTheStealthTrackAndFollowsTheFightWalls()
         {
-            using var host = Start();
+            using var host = Start(editor: true);
             AudioSource chase = Source("Audio/Music/OrroChase"), stealth = Source("Audio/Music/OrroStealth");
             Assert.Equal(new[] { "audio: MUS_OrroChase on OrroChase [Music_OrroChase]" }, host.Run("send AI UpdateOrroChaseAudio true"));
             Assert.Equal(0f, Music("volOrroChase"));
@@ -101,16 +101,22 @@ namespace Tests
             host.Run("wait 2.1");
             Assert.Equal(-80f, Music("volOrroChase"));
             Assert.False(chase.isPlaying);
-
             Assert.Single(Played(host.Run("send GameManager TriggerGameEvent ExitOrroCave"), "MUS_OrroStealth on OrroStealth"));
             Assert.True(stealth.isPlaying);
-            host.Run("send GameManager TriggerGameEvent OrroFightWall\nsend GameManager TriggerGameEvent OrroFightWall\nsend AI UpdateOrroChaseAudio true");
-            Assert.Equal(16.5f, chase.time, 2);
-            host.Run("wait 1");
+
+            // From checkpoint 4 (past the cave's exit, the stealth track on) the player dashes west through
+            // the four fight walls with Orro after it: each break moves the chase on to that wall's part.
+            Assert.Single(Played(host.Run("key Alpha5\nmouse 100 540"), "MUS_OrroStealth on OrroStealth"));
+            chase = Source("Audio/Music/OrroChase");
+            stealth = Source("Audio/Music/OrroStealth");
+            for (int wall = 1; wall <= 4; wall++)
+            {
+                var lines = host.Run((wall == 1 ? "" : "wait 2.7\n") + "click right\nwait 0.3\nhold left");
+                Assert.Single(Played(lines, "SFX_AMB_WallStoneBreak"));
+                Assert.InRange(chase.time, AudioVariables.CHASEMUSICSTARTTIME[wall], AudioVariables.CHASEMUSICSTARTTIME[wall] + 0.5f);
+            }
             Assert.Equal(0f, Music("volOrroChase"));
-            Assert.InRange(Music("volOrroStealth"), -22f, -19f);
-            host.Run("send GameManager TriggerGameEvent OrroFightWall");
-            Assert.Equal(29.7f, chase.time, 2);
+            Assert.True(stealth.isPlaying);
 
             host.Run("send GameManager TriggerGameEvent NurseryWall\nwait 0.7");
             Assert.Equal(-80f, Music("volStage_Orro"));

@@ -33,6 +33,7 @@ namespace Host.Scenes
             BreakableWall morula = Wall("MorulaWall", walls, 75, 0, 2, 6, StageState.Morula, GameTriggers.MorulaWall, inside: -3f);
             // Broken at Blastocyst it wakes Orro; it grows back once the player is in the cave.
             Wall("OrroWall", walls, 90, -13, 6, 2, StageState.Blastocyst, GameTriggers.OrroWall, regenerateOn: GameTriggers.EnterOrroCave);
+            // The four fight walls share one event, and each raises it when broken (the chase music's parts, Orro's trail).
             for (int i = 0; i < 4; i++)
                 Wall("OrroFightWall" + (i + 1), walls, 40 - 6 * i, -26, 1, 24, StageState.Blastocyst, GameTriggers.OrroFightWall);
             BreakableWall nursery = Wall("NurseryWall", walls, 15, -26, 2, 6, StageState.Blastocyst, GameTriggers.NurseryWall, true, 3f);
@@ -104,7 +105,7 @@ namespace Host.Scenes
             return Add<BreakableWall>(go, "_isFleshyWall", fleshy, "_wallArt", art, "_wallCollider", go.GetComponent<BoxCollider2D>(),
                 "_wallArtExternalChange", locked, "_wallParticles", particles, "_proximityHandler", handler,
                 "_wallSignalHolder", signals, "_wallSignals", new[] { signal }, "_breakSinceState", breakSince,
-                "_eventToTrigger", onBreak, "_triggerEventOnce", true, "_startDisabled", false, "_regenerateEvent", regenerateOn);
+                "_eventToTrigger", onBreak, "_triggerEventOnce", onBreak != GameTriggers.OrroFightWall, "_startDisabled", false, "_regenerateEvent", regenerateOn);
         }
 
         internal static GameEventTrigger EventZone(string name, Transform parent, float x, float y, float w, float h, GameTriggers trigger)
