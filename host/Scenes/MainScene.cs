@@ -127,7 +127,7 @@ namespace Host.Scenes
             Add<CinemachineVirtualCamera>(vcam, "Follow", player, "m_Lens", new LensSettings { OrthographicSize = 7f });
 
             GameObject parallax = Make("Parallax", root.transform);
-            Transform background = Sprite("Background", parallax.transform, Art("BG_Womb", 64f, 36f)).transform;
+            Transform background = Sprite("Background", parallax.transform, Art("BG_Womb", 18f, 36f)).transform;
             Add<ParallaxEffect>(parallax, "_backgroundLayers",
                 new[] { new ParallaxEffect.ParallaxLayer { layer = background, parallaxAmount = 0.8f } });
             return Add<CameraController>(root, "_virtualCamera", vcam, "_mainCamera", main.transform, "_parallaxEffect", parallax);
