@@ -209,7 +209,7 @@ namespace Tests
         [Fact]
         public void TheCameraFollowsThePlayerZoomsOnCaveEventsAndScrollsTheParallax()
         {
-            using var host = Main();
+            using var host = Main(editor: true);
             Teleport(90f, -17f);
             host.Run("step 2");
             Assert.Equal(7f, Lens);
@@ -221,23 +221,38 @@ namespace Tests
             Assert.Equal(12f, Camera.main.orthographicSize);
             Assert.Equal(new Vector2(90f, -17f), (Vector2)Camera.main.transform.position);
 
+            Assert.Equal(new Vector2(72f, -13.6f), (Vector2)Find("Cameras/Parallax/Background").transform.position);
+
+            // Swimming east through room 4 takes the part of the camera's travel that the layer does not
+            // follow (0.2) past the layer's length (18): the layer jumps on by that length.
+            host.Run("key Alpha3\nmouse 1900 540\nhold left\nwait 1");
             Transform background = Find("Cameras/Parallax/Background").transform;
-            Assert.Equal(new Vector2(72f, -13.6f), (Vector2)background.position);
-            Teleport(330f, 0f);
-            host.Run("step 2");
-            Assert.Equal(264f, background.position.x, 3);
-            host.Run("step 2");
-            Assert.Equal(64f + 264f, background.position.x, 3);
+            Assert.Equal(0f, background.position.x - 0.8f * Camera.main.transform.position.x, 0);
+            host.Run("wait 1");
+            Assert.True(Camera.main.transform.position.x > 90f);
+            Assert.Equal(18f, background.position.x - 0.8f * Camera.main.transform.position.x, 0);
         }
 
         [Fact]
         public void TouchingTheOrbEndsTheGameAndTheCreditsGoToTheMenu()
         {
-            using var host = Main();
-            GameStats.CheckpointID = 6;
-            Teleport(-59f, -26f);
-            var lines = host.Run("step 2");
+            using var host = Main(editor: true);
+            // From checkpoint 6 the Fetus swims west at the eaten Orro roaming the last room, eats it and grows.
+            host.Run("key Alpha7\nhold left");
+            for (int i = 0; i < 80 && GameManager.instance.stageState == StageState.Fetus; i++)
+            {
+                GameObject orro = Find("AI/EatenOrro/Body/Segment2");
+                Vector3 to = (orro == null ? Vector3.left : orro.transform.position - Player.transform.position).normalized;
+                host.Run($"mouse {960 + (int)(300 * to.x)} {540 + (int)(300 * to.y)}\nwait 0.25");
+            }
+            Assert.Equal(StageState.Infant, GameManager.instance.stageState);
+            Assert.Equal(6, GameStats.CheckpointID);
+
+            // Then it swims on to the orb at the room's west end.
+            host.Run("mouse 100 540");
+            for (int i = 0; i < 600 && GameStats.CheckpointID == 6; i++) host.Run("step");
             Assert.Equal(-1, GameStats.CheckpointID);
+            var lines = host.Run("step");
             Assert.True(Find("Level/EndingOrb").transform.localScale.x < 1f);
             lines = host.Run("wait 1");
             Assert.Null(Find("Level/EndingOrb"));
@@ -246,6 +261,7 @@ namespace Tests
             Assert.All(Find("Audio/Ambience").GetComponents<AudioSource>(), a => Assert.False(a.isPlaying));
             Assert.Contains(lines, l => l.StartsWith("audio: Ripping_SFX"));
             Assert.DoesNotContain("scene: EndingScene", host.Run("wait 4.3"));
+            Assert.Single(host.Output, l => l.StartsWith("audio: MUS_ReachInfant"));
             Assert.Contains("scene: EndingScene", host.Run("wait 0.3"));
             Assert.Contains("scene: MainMenu", host.Run("activate EndCredits\nstep"));
         }

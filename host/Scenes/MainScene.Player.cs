@@ -9,7 +9,7 @@ namespace Host.Scenes
     {
         static void BuildEnding()
         {
-            GameObject orb = Make("EndingOrb", Level.transform, -60f, -26f);
+            GameObject orb = Make("EndingOrb", Level.transform, -72f, -26f);
             Add<SpriteRenderer>(orb, "_sprite", Art("Ending_Orb", 2f, 2f));
             Add<CircleCollider2D>(orb, "radius", 1f, "isTrigger", true);
             Add<GameEndOnTrigger>(orb);
