@@ -39,8 +39,8 @@ namespace Tests
             foreach (string layer in new[] { "Zone1Base", "Zone1Layer02", "Zone1Layer03", "Zone1Vobble" })
                 Assert.Single(host.Output, $"audio: MUS_{layer} on {layer} [Music_{layer}]");
             Assert.Single(host.Output, "audio: AMB_HeartBeat on Ambience [Amb_HeartBeat]");
-            Assert.Equal(new[] { "mixer MusicMixer: volMusicLayer02=-80, volMusicLayer03=-80, volOrroChase=-80, volOrroStealth=-80, "
-                + "volStage_1_2_3=0, volStage_Orro=0, volVobbleLayer02=-80, volVobbleMaster=-80" }, host.Run("mixer MusicMixer"));
+            Assert.Equal(new[] { 0f, 0f }, AudioVariables.MUSICZONEVOLUMENAMES.Select(Music));
+            Assert.Equal(new[] { -80f, -80f, -80f, -80f }, Layers());
             Assert.All(Enumerable.Range(0, 6), i => Assert.Equal(-80f, Amb(i)));
 
             var zones = Engine.Find("Audio/Zones").GetComponentsInChildren<Component>()

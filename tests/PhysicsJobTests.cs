@@ -44,7 +44,6 @@ namespace Tests
         [Fact]
         public void PathsGoRoundWallsAndStopNearestAWalledInTarget()
         {
-            Variables.GameStats.CheckpointID = -1;
             using var host = new TestHost("SCN_Main");
 
             // InnerWall hangs from R2's ceiling between (22,7) and (28,7): the first step goes down.
@@ -71,7 +70,6 @@ namespace Tests
         [Fact]
         public void FleeingTurnsByTheFirstClearAngleThenTheOtherSideThenGoesStraight()
         {
-            Variables.GameStats.CheckpointID = -1;
             using var host = new TestHost("SCN_Main");
             float side = 1f;
             Vector2 Escape(float x, float y, Vector2 away) => MainScene.AI.GetEscapeDirection(new Vector2(x, y), away, ref side);
@@ -96,7 +94,6 @@ namespace Tests
         [Fact]
         public void CollisionsReachTheCreaturesActionsByWhatTheOtherSideIs()
         {
-            Variables.GameStats.CheckpointID = -1;
             using var host = new TestHost("SCN_Main+Probes");
             NotyController noty = Engine.Find("AI/Noty").GetComponent<NotyController>();
             SiblingsController sibling = Engine.Find("AI/ZygoteSibling").GetComponent<SiblingsController>();

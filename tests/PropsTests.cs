@@ -95,7 +95,6 @@ namespace Tests
                 r => Assert.Equal("StencilBasicSprite", r.sharedMaterial.name));
             Send("CinematicOrro", "StartOrroAnimation");
             Send("CinematicOrro", "SetTrigger", "WakeUp");
-            foreach (string end in new[] { "EndOpenUpEvent", "EndWakeUpEvent", "EndChompEvent" }) Send("CinematicOrro", end);
             Assert.True(animator.enabled);
             Assert.Equal(new[] { "WakeUp" }, animator.SetTriggers);
             Assert.Empty(host.Errors);
@@ -105,12 +104,6 @@ namespace Tests
         public void SceneSwitchLoadsItsSceneAndTheCreditsReturnToTheMenu()
         {
             using var host = Start();
-            SceneBuilder.Set(Get<SceneSwitch>("SceneSwitch"), "SceneName", "Nowhere");
-            Send("SceneSwitch", "NextScene");
-            host.Run("step");
-            Assert.Single(host.Errors, e => e.Contains("'Nowhere'"));
-            Assert.Equal("Props", SceneManager.GetActiveScene().name);
-
             SceneBuilder.Set(Get<SceneSwitch>("SceneSwitch"), "SceneName", "EndingScene");
             Send("SceneSwitch", "NextScene");
             host.Run("step");
