@@ -43,8 +43,6 @@ namespace UnityEngine
                 Engine.BehaviourEnabledChanged(this);
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && _gameObject != null && _gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -59,13 +57,6 @@ namespace UnityEngine
             _coroutines.Add(co);
             Coroutines.Advance(co);
             return co;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine == null) return;
-            routine.Stop();
-            _coroutines.Remove(routine);
         }
 
         public void StopAllCoroutines()

@@ -12,8 +12,6 @@ namespace UnityEngine
         internal readonly List<Component> ComponentList = new List<Component>();
         readonly Transform _transform;
         bool _activeSelf = true;
-        internal bool _awakeSent;
-        internal int _sceneGeneration;
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
@@ -23,7 +21,6 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            _sceneGeneration = Engine.SceneGeneration;
             _transform = new Transform();
             Attach(_transform);
             Engine.Register(this);

@@ -15,10 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get => _name; set => _name = value; }
 
-        public int GetInstanceID() => _id;
-
-        internal bool IsAlive => !_destroyed;
-
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o._destroyed;
 
         public static bool operator ==(Object a, Object b)

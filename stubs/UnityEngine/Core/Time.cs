@@ -6,11 +6,9 @@ namespace UnityEngine
         public const float FrameLength = 1f / 60f;
 
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => FrameLength;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame()
@@ -18,7 +16,6 @@ namespace UnityEngine
             frameCount++;
             deltaTime = FrameLength * timeScale;
             time += deltaTime;
-            unscaledTime += FrameLength;
         }
 
         internal static void Reset()
@@ -26,7 +23,6 @@ namespace UnityEngine
             deltaTime = 0f;
             timeScale = 1f;
             time = 0f;
-            unscaledTime = 0f;
             frameCount = 0;
         }
     }

@@ -15,7 +15,6 @@ namespace UnityEngine
         public float drag;
         public float angularDrag = 0.05f;
         public float gravityScale = 1f;
-        public bool isKinematic;
         [NonSerialized] Vector2 _force;
 
         public Vector2 position
@@ -37,11 +36,11 @@ namespace UnityEngine
             else _force += force;
         }
 
-        internal float InverseMass => isKinematic ? 0f : 1f / mass;
+        internal float InverseMass => 1f / mass;
 
         internal void Integrate(float dt)
         {
-            if (!isKinematic) velocity += (Physics2D.gravity * gravityScale + _force / mass) * dt;
+            velocity += (Physics2D.Gravity * gravityScale + _force / mass) * dt;
             _force = Vector2.zero;
             velocity *= 1f / (1f + drag * dt);
             angularVelocity *= 1f / (1f + angularDrag * dt);

@@ -63,7 +63,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;

@@ -21,15 +21,14 @@ namespace UnityEngine
         /// <summary>Colliders this close count as touching, so a body pushed out onto a surface stays in contact.</summary>
         const float ContactOffset = 0.01f;
 
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+        internal static readonly Vector2 Gravity = new Vector2(0f, -9.81f);
 
-        /// <summary>Forgets contacts, ignores and gravity (a fresh player).</summary>
+        /// <summary>Forgets contacts and ignores (a fresh player).</summary>
         internal static void Reset()
         {
             IgnoredPairs.Clear();
             System.Array.Clear(IgnoredLayers, 0, 32);
             _contacts.Clear();
-            gravity = new Vector2(0f, -9.81f);
         }
 
         public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
@@ -162,14 +161,13 @@ namespace UnityEngine
                 Deliver(c.B, "OnTrigger" + phase + "2D", c.A);
                 return;
             }
-            Deliver(c.A, "OnCollision" + phase + "2D", Collision(c.B, c.A, -c.Normal, c, phase));
-            Deliver(c.B, "OnCollision" + phase + "2D", Collision(c.A, c.B, c.Normal, c, phase));
+            Deliver(c.A, "OnCollision" + phase + "2D", Collision(c.B, -c.Normal, c, phase));
+            Deliver(c.B, "OnCollision" + phase + "2D", Collision(c.A, c.Normal, c, phase));
         }
 
-        static Collision2D Collision(Collider2D other, Collider2D self, Vector2 normal, Contact c, string phase) => new Collision2D
+        static Collision2D Collision(Collider2D other, Vector2 normal, Contact c, string phase) => new Collision2D
         {
             collider = other,
-            otherCollider = self,
             rigidbody = other.attachedRigidbody,
             contacts = phase == "Exit" ? new ContactPoint2D[0] : new[] { new ContactPoint2D { point = c.Point, normal = normal } },
         };

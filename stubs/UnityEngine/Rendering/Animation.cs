@@ -9,9 +9,8 @@ namespace UnityEngine
         [System.NonSerialized] internal readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
         [System.NonSerialized] internal readonly HashSet<string> Triggers = new HashSet<string>();
 
-        /// <summary>The last state Play was told, with its layer.</summary>
+        /// <summary>The last state Play was told.</summary>
         public string CurrentState { get; private set; } = "";
-        public int CurrentLayer { get; private set; }
 
         public void SetBool(string name, bool value) => Parameters[name] = value;
         public void SetFloat(string name, float value) => Parameters[name] = value;
@@ -31,7 +30,6 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1)
         {
             CurrentState = stateName;
-            CurrentLayer = layer;
         }
     }
 

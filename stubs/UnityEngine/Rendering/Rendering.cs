@@ -49,8 +49,6 @@ namespace UnityEngine
             }
             set { _sharedMaterial = value; _material = null; }
         }
-
-        public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
     public class SpriteRenderer : Renderer
@@ -64,7 +62,7 @@ namespace UnityEngine
         public bool flipX { get => _flipX; set => _flipX = value; }
         public bool flipY { get => _flipY; set => _flipY = value; }
 
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {
@@ -109,14 +107,6 @@ namespace UnityEngine
             Vector3 p = transform.position;
             return new Vector3(p.x + (screen.x - Screen.width / 2f) * unitsPerPixel,
                 p.y + (screen.y - Screen.height / 2f) * unitsPerPixel, screen.z + p.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 world)
-        {
-            float pixelsPerUnit = Screen.height / (2f * orthographicSize);
-            Vector3 p = transform.position;
-            return new Vector3((world.x - p.x) * pixelsPerUnit + Screen.width / 2f,
-                (world.y - p.y) * pixelsPerUnit + Screen.height / 2f, world.z - p.z);
         }
     }
 }

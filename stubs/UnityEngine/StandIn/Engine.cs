@@ -14,9 +14,6 @@ namespace UnityEngine.StandIn
         static int _loading;
         static float _fixedAccumulator;
 
-        /// <summary>Counts scene loads; objects made before the current load belong to an old scene.</summary>
-        public static int SceneGeneration { get; private set; }
-
         /// <summary>Runs at the end of each frame, after pending destroys (scene switching, input).</summary>
         public static event Action EndOfFrame;
 
@@ -191,7 +188,6 @@ namespace UnityEngine.StandIn
         public static void UnloadScene()
         {
             foreach (GameObject go in Objects.Where(o => o.transform.parent == null).ToArray()) DestroyGameObject(go);
-            SceneGeneration++;
             _fixedAccumulator = 0f;
         }
 

@@ -52,7 +52,7 @@ namespace UnityEngine.StandIn
             return System.Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Sends a message to every enabled behaviour of an active object.</summary>
+        /// <summary>Sends a message to every behaviour of an active object.</summary>
         public static bool Send(GameObject go, string name, object arg = null)
         {
             bool any = false;

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<Action<T0>> _listeners = new List<Action<T0>>();
 
         public void AddListener(Action<T0> call) => _listeners.Add(call);
-        public void RemoveListener(Action<T0> call) => _listeners.Remove(call);
 
         public void Invoke(T0 arg)
         {

@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         private int m_Mask;
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
@@ -33,8 +31,6 @@ namespace UnityEngine
             if (name != null) return name;
             return layer < builtIn.Length && builtIn[layer] != null ? builtIn[layer] : "";
         }
-
-        // A mask with the bits of the named layers; unknown names are skipped.
 
         public override string ToString() => m_Mask.ToString();
     }

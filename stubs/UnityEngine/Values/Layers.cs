@@ -1,5 +1,4 @@
 // Stand-in helper (no Unity counterpart): the layer names the scenes register, read by LayerMask.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.StandIn
@@ -11,12 +10,8 @@ namespace UnityEngine.StandIn
         // Names a layer (0..31); registering a name again moves it to the new index.
         public static void Register(string name, int index)
         {
-            if (name == null) throw new ArgumentNullException(nameof(name));
-            if (index < 0 || index > 31) throw new ArgumentOutOfRangeException(nameof(index), "Layer index must be 0..31.");
             registered[name] = index;
         }
-
-        // Forgets every registered layer (Unity's built-in layers stay).
 
         internal static bool TryGetIndex(string name, out int index) => registered.TryGetValue(name, out index);
 
