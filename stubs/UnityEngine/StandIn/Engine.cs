@@ -15,9 +15,6 @@ namespace UnityEngine.StandIn
         static float _fixedAccumulator;
         static bool _frameBegun;
 
-        /// <summary>Counts scene loads; objects made before the current load belong to an old scene.</summary>
-        public static int SceneGeneration { get; private set; }
-
         /// <summary>Runs at the end of each frame, after pending destroys (scene switching, input).</summary>
         public static event Action EndOfFrame;
 
@@ -193,7 +190,6 @@ namespace UnityEngine.StandIn
         public static void UnloadScene()
         {
             foreach (GameObject go in Objects.Where(o => o.transform.parent == null).ToArray()) DestroyGameObject(go);
-            SceneGeneration++;
             _fixedAccumulator = 0f;
         }
 
