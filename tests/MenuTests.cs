@@ -56,18 +56,44 @@ namespace Tests
         [Fact]
         public void MainMenuButtonsOpenOptionsHoverAndQuit()
         {
-            using var host = Start(fullScreen: false);
-            Send("MenuController", "OnHoverSound");
-            Send("MenuController", "LoadOptionsMenu");
-            Assert.False(Engine.Find("MainMenu").activeSelf);
-            Assert.True(Engine.Find("OptionsMenu").activeSelf);
-            Assert.False(Get<Toggle>("OptionsMenu/FullscreenToggle").isOn);
-            Send("MenuController", "QuitGame");
-            host.Run("step");
-            Assert.True(host.Host.Ended);
-            Assert.Equal(new[] { "audio: SFX_UI_Hover on Sound0 [UI]", "audio: SFX_UI_Confirm on Sound1 [UI]" },
-                host.Output.Where(l => l.StartsWith("audio:")).Take(2));
-            Assert.Equal(new[] { "audio: SFX_UI_Back on Sound3 [UI]", "quit" }, host.Output.TakeLast(2));
+            string prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+            using (var host = Start(prefs, fullScreen: false))
+            {
+                Send("MenuController", "OnHoverSound");
+                Send("MenuController", "LoadOptionsMenu");
+                Assert.False(Engine.Find("MainMenu").activeSelf);
+                Assert.True(Engine.Find("OptionsMenu").activeSelf);
+                Assert.False(Get<Toggle>("OptionsMenu/FullscreenToggle").isOn);
+                host.Run("slide OptionsMenu/MusicSlider 0.5\nsend MenuController QuitGame");
+                Assert.True(host.Host.Ended);
+                Assert.Equal(new[] { "audio: SFX_UI_Hover on Sound0 [UI]", "audio: SFX_UI_Confirm on Sound1 [UI]" },
+                    host.Output.Where(l => l.StartsWith("audio:")).Take(2));
+                Assert.Equal(new[] { "audio: SFX_UI_Back on Sound3 [UI]", "quit" }, host.Output.TakeLast(2));
+            }
+            // Quitting destroyed the options, which stored the volume for the next run.
+            using (Start(prefs)) Assert.Equal("50%", Label("MusicText"));
+        }
+
+        [Fact]
+        public void ClosingTheGameAtTheEndOfInputStoresTheVolumes()
+        {
+            string prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+            TextReader input = System.Console.In;
+            TextWriter output = System.Console.Out;
+            var printed = new StringWriter();
+            try
+            {
+                System.Console.SetIn(new StringReader("send MenuController LoadOptionsMenu\nslide OptionsMenu/MusicSlider 0.25\n"));
+                System.Console.SetOut(printed);
+                Assert.Equal(0, Host.Program.Main(new[] { "--prefs", prefs }));
+            }
+            finally
+            {
+                System.Console.SetIn(input);
+                System.Console.SetOut(output);
+            }
+            Assert.EndsWith("quit" + System.Environment.NewLine, printed.ToString());
+            using (Start(prefs)) Assert.Equal("25%", Label("MusicText"));
         }
 
         [Fact]

@@ -108,10 +108,12 @@ namespace Tests
             Send("SceneSwitch", "NextScene");
             host.Run("step");
             Assert.Equal("EndingScene", SceneManager.GetActiveScene().name);
-            Engine.Find("EndCredits").SetActive(true); // the timeline's activation track (`activate EndCredits`)
-            host.Run("step");
+            host.Run("activate EndCredits\nstep"); // the timeline's activation track
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-            Assert.Equal(new[] { "scene: EndingScene", "scene: MainMenu" }, host.Output.Where(l => l.StartsWith("scene:")).Skip(1));
+            // Back at the menu, its start button begins a new game.
+            host.Run("send MenuController NextScene\nwait 1");
+            Assert.Equal(new[] { "scene: EndingScene", "scene: MainMenu", "scene: SCN_Main" }, host.Output.Where(l => l.StartsWith("scene:")).Skip(1));
+            Assert.Empty(host.Errors);
         }
 
         [Fact]
