@@ -56,7 +56,7 @@ namespace Tests
         [Fact]
         public void MainMenuButtonsOpenOptionsHoverAndQuit()
         {
-            string prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+            string prefs = TestHost.NewPrefsDir();
             using (var host = Start(prefs, fullScreen: false))
             {
                 Send("MenuController", "OnHoverSound");
@@ -77,7 +77,7 @@ namespace Tests
         [Fact]
         public void ClosingTheGameAtTheEndOfInputStoresTheVolumes()
         {
-            string prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+            string prefs = TestHost.NewPrefsDir();
             TextReader input = System.Console.In;
             TextWriter output = System.Console.Out;
             var printed = new StringWriter();
@@ -155,7 +155,7 @@ namespace Tests
         [Fact]
         public void VolumesAreSavedOnSceneChangeAndRestoredOnTheNextRun()
         {
-            string prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+            string prefs = TestHost.NewPrefsDir();
             using (var first = Start(prefs))
             {
                 Assert.Equal(1f, PlayerPrefs.GetFloat("SFXVolume"));

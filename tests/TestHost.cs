@@ -20,10 +20,13 @@ namespace Tests
 
         public TestHost(string scene = "MainMenu", string prefsDir = null, bool editor = false, string platform = null, int seed = 1)
         {
-            PrefsDir = prefsDir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            PrefsDir = prefsDir ?? NewPrefsDir();
             ResetGameStatics();
             Host = new GameHost(new HostOptions { Scene = scene, PrefsDir = PrefsDir, Editor = editor, Platform = platform, Seed = seed }, Output.Add);
         }
+
+        /// <summary>A PlayerPrefs folder of its own, so that runs sharing it see what the one before stored.</summary>
+        public static string NewPrefsDir() => Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
         static Dictionary<FieldInfo, object> _initialStatics;
 
