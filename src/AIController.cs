@@ -353,16 +353,16 @@ public class AIController : MonoBehaviour
     {
 
         int bestWayPointIndex = 0;
-        // Scores are always positive, so the first point beats this start value.
+        // Scores are never negative, so point 0 stands unless another scores above this start value.
         float bestScore = 0f;
         for (int i = 0; i < _aiWayPoints.Length; i++)
         {
             float totalScore = 0f;
             
             float distance = (_aiWayPoints[i].transform.position - position).sqrMagnitude;
-            // Distance term grows with squared distance: 100 units away gives 10000/10000 = 1,
-            // capped at 10 beyond about 316 units.
-            totalScore += Mathf.Clamp(distance / 10_000, 0f, 10f);
+            // Distance term falls with squared distance: 100 units away gives 10 - 10000/10000 = 9,
+            // down to 0 beyond about 316 units, so the closest point scores most.
+            totalScore += 10f - Mathf.Clamp(distance / 10_000, 0f, 10f);
             
             // The direction term measures from the given position too.
             float angleScore = Vector2.Dot(direction, (_aiWayPoints[i].transform.position - position).normalized);

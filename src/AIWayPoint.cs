@@ -30,8 +30,7 @@ public class AIWayPoint : MonoBehaviour
     // PUBLIC METHODS
     public AIWayPoint GetBestNeighbourInDirection(Vector2 direction)
     {
-        // An empty array still reaches the index below, so only null is caught here.
-        if (neighbours == null) { return null; }
+        if (neighbours == null || neighbours.Length < 1) { return null; }
 
         int bestWayPointIndex = 0;
         // Below the smallest possible dot of unit vectors (-1), so the first neighbour always wins

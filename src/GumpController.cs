@@ -98,8 +98,8 @@ public class GumpController : EnemyController
     private void SetGumpVelocity()
     {
 
-        // Both components lie in [0,1], so the heading always points into the up-right quadrant.
-        Vector2 randomDirection = new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f));
+        // Both components lie in [-1,1], so the heading can point any way.
+        Vector2 randomDirection = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
         _rigidbody.velocity     = randomDirection.normalized * _maximumVelocity;
     }
 }

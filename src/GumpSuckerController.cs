@@ -120,8 +120,8 @@ public class GumpSuckerController : EnemyController
     private void SetGumpVelocity()
     {
 
-        // Same up-right-quadrant random heading as Gump.
-        Vector2 randomDirection = new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f));
+        // Same random heading as Gump.
+        Vector2 randomDirection = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
         _rigidbody.velocity = randomDirection.normalized * _maximumVelocity;
     }
 

@@ -46,9 +46,9 @@ public class OptionsMenu : MonoBehaviour
 		if (PlayerPrefs.HasKey("MusicVolume"))
 		{
 			float value = PlayerPrefs.GetFloat("MusicVolume");
-			// A stored value below 0.0001 counts as unset and goes back to full volume.
+			// A stored value below 0.0001 counts as muted.
 			if (value < 0.0001f)
-				value = 1.0f;
+				value = 0f;
 
 			musicSlider.value = value;
 			int text = Mathf.FloorToInt(100.0f * value);
@@ -72,7 +72,7 @@ public class OptionsMenu : MonoBehaviour
 		{
 			float value = PlayerPrefs.GetFloat("SFXVolume");
 			if (value < 0.0001f)
-				value = 1.0f;
+				value = 0f;
 
 			soundSlider.value = value;
 			int text = Mathf.FloorToInt(100.0f * value);
@@ -94,7 +94,7 @@ public class OptionsMenu : MonoBehaviour
 		{
 			float value = PlayerPrefs.GetFloat("EnvironmentVolume");
 			if (value < 0.0001f)
-				value = 1.0f;
+				value = 0f;
 
 			ambientSlider.value = value;
 			int text = Mathf.FloorToInt(100.0f * value);

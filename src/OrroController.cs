@@ -109,7 +109,7 @@ public class OrroController : EnemyController
 
     /// <summary>
     /// Records each segment's x distance from the previous one, so the chain must be laid out along
-    /// x in the scene. Segments at x 0, -1.5 and -3 give offsets 0, -1.5 and -1.5.
+    /// x in the scene. Segments at x 0, -1.5 and -3 give offsets 0, 1.5 and 1.5.
     /// </summary>
     private void PrepareOrroBody()
     {
@@ -119,7 +119,7 @@ public class OrroController : EnemyController
 
         for (int i = 0; i < _bodyOffsets.Length; i++)
         {
-            _bodyOffsets[i] = _orroBody[i].position.x - lastBodyX;
+            _bodyOffsets[i] = Mathf.Abs(_orroBody[i].position.x - lastBodyX);
             lastBodyX = _orroBody[i].position.x;
         }
     }
@@ -170,7 +170,7 @@ public class OrroController : EnemyController
     }
 
     /// <summary>
-    /// Roaming sub-states. TowardsPlayer lasts at most _stateCounter seconds of continuous
+    /// Roaming sub-states. TowardsPlayer lasts at most _trailStateTime seconds of continuous
     /// detection, then falls back to TowardsTrail aimed at the last seen player position for
     /// _trailStateTime, then returns to waypoints.
     /// </summary>
@@ -196,6 +196,7 @@ public class OrroController : EnemyController
             if (_roamingState != OrroState.TowardsPlayer)
             {
                 _roamingState = OrroState.TowardsPlayer;
+                _stateCounter = _trailStateTime;
                 SetOrroChase(true);
             }
         }
@@ -206,8 +207,7 @@ public class OrroController : EnemyController
             {
                 case OrroState.TowardsPlayer:
                     _roamingState = OrroState.TowardsTrail;
-                    // The counter is reset only when leaving TowardsPlayer. It is not set on
-                    // entry, so it carries whatever value the previous state left.
+                    // The counter is set again on leaving TowardsPlayer, for the trail.
                     _stateCounter = _trailStateTime;
                     SetOrroChase(true);
                     break;
@@ -261,9 +261,8 @@ public class OrroController : EnemyController
 
         if (distance <= currentDetectionRadius)
         {
-            // The ray spans the full detection radius rather than only the distance to the player,
-            // so an obstacle behind the player also blocks detection.
-            if (Physics2D.Raycast(_orroBody[0].position, directionVector, currentDetectionRadius, _obstacleMask).collider == null)
+            // The ray stops at the player, so an obstacle behind the player does not block detection.
+            if (Physics2D.Raycast(_orroBody[0].position, directionVector, distance, _obstacleMask).collider == null)
             {
                 return true;
             }
@@ -555,6 +554,7 @@ public class OrroController : EnemyController
         if (!success)
         {
             Debug.LogError("WHAT");
+            _moveDirection = Vector3.zero;
             return;
         }
 
@@ -612,8 +612,7 @@ public class OrroController : EnemyController
             Vector3 offsetBodyPosition = _orroBody[i - 1].position + (offsetDir * offset);
             offsetBodyPosition = Vector3.MoveTowards(_orroBody[i].position, offsetBodyPosition, _acceleration * 0.5f * deltaTime) - _orroBody[i - 1].position;
 
-            // ClampMagnitude needs a non-negative limit. With a negative offset the clamp is
-            // applied to a negative length.
+            // ClampMagnitude needs a non-negative limit, which the offsets are.
             _orroBody[i].position = _orroBody[i - 1].position + Vector3.ClampMagnitude(offsetBodyPosition, offset);
 
             offsetBodyPosition.Normalize();

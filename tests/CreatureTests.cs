@@ -49,9 +49,10 @@ namespace Tests
             Assert.Equal("Stage3/WP0", Name(AI.GetClosestWayPoint(new Vector3(97f, 1f))));
             Assert.Equal("Stage4/WP1", Name(AI.GetClosestWayPoint(at, WayPointIDs.Stage4)));
             Assert.Equal("Stage4/WP1", Name(AI.GetClosestWayPointWithoutID(at, WayPointIDs.Stage2)));
-            // Directions count from the given position, not from the AI object at the origin.
+            // Directions count from the given position, not from the AI object at the origin; of the
+            // points to the west the closest wins.
             Assert.Equal("Stage2/WP2", Name(AI.GetClosestInDirection(at, Vector3.left, WayPointIDs.Stage2)));
-            Assert.Equal("Stage2/WP1", Name(AI.GetClosestInPositionAndDirection(at, Vector3.up)));
+            Assert.Equal("Stage2/WP2", Name(AI.GetClosestInPositionAndDirection(at, Vector3.left)));
             Assert.Empty(host.Errors);
         }
 
@@ -107,7 +108,7 @@ namespace Tests
             Put(host, Player, 29f, 0f, 30);
             Assert.True(animator.GetBool("Surprised") && V(nooty).x < -1f && Vector2.Dot(nooty.transform.right, -V(nooty).normalized) > 0.9f);
 
-            // The Zygote sibling fears only bigger stages: it stays by a Zygote and flees a FourCell.
+            // The Zygote sibling fears only bigger stages: it wanders by a Zygote and flees a FourCell.
             SiblingsController sibling = Part<SiblingsController>("AI/ZygoteSibling");
             Put(host, sibling, -6f, -3f);
             Put(host, Player, -3.5f, -3f, 60);
@@ -185,8 +186,10 @@ namespace Tests
         {
             using var host = Start(editor: true);
             GumpController gump = Part<GumpController>("AI/Gump");
-            Put(host, gump, 96f, -6f, 2);
-            Assert.True(V(gump).x >= 0f && V(gump).y >= 0f && Mathf.Abs(V(gump).magnitude - 2f) < 1e-3f);
+            // At rest it picks a new heading, any way round.
+            Vector2[] headings = Enumerable.Range(0, 12).Select(_ => { Put(host, gump, 96f, -6f, 2); return V(gump); }).ToArray();
+            Assert.All(headings, v => Assert.True(Mathf.Abs(v.magnitude - 2f) < 1e-3f));
+            Assert.True(headings.Any(v => v.x < 0f) && headings.Any(v => v.y < 0f));
             Put(host, Player, gump.transform.position.x + 1.1f, gump.transform.position.y, 2);
             Assert.True(V(gump).x < -1.9f && Part<Animator>("AI/Gump/Body").IsTriggerSet("Puff"));
 
@@ -301,7 +304,8 @@ namespace Tests
             OrroController orro = Part<OrroController>("AI/MainOrro");
             Transform head = Field<Transform[]>(orro, "_orroBody")[0];
             Assert.Equal(new Vector3(60f, -26f), head.position);
-            Put(host, Player, head.position.x + 6f, head.position.y, 2);
+            // The floor lies past the player, within the detection radius: the player is still seen.
+            Put(host, Player, head.position.x, head.position.y - 7f, 2);
             Assert.Equal(OrroState.TowardsPlayer, Field<OrroState>(orro, "_roamingState"));
             Put(host, Player, 30f, -26f);
             for (int wall = 1; wall <= 4; wall++) Event(GameTriggers.OrroFightWall);
@@ -349,6 +353,8 @@ namespace Tests
                 }
             }
             Assert.All(moves, m => Assert.True(m >= 2));
+            // The chase route's last point has no neighbour to give.
+            Assert.Null(Part<AIWayPoint>("AI/WayPoints/OrroChase/WP5").GetBestNeighbourInDirection(Vector2.left));
         }
 
         [Fact]

@@ -173,8 +173,8 @@ namespace Tests
                 Assert.Equal(0.5f, Get<Slider>("OptionsMenu/MusicSlider").value);
                 Assert.Equal("25%", Label("SoundText"));
                 Assert.Equal(20f * Mathf.Log10(0.25f), Mixer("SFXVolume"));
-                Assert.Equal("100%", Label("AmbientText"));
-                Assert.Equal(0f, Mixer("EnvironmentVolume"));
+                Assert.Equal("0%", Label("AmbientText"));
+                Assert.Equal(-80f, Mixer("EnvironmentVolume"));
                 Assert.DoesNotContain(second.Output, l => l.StartsWith("audio:"));
             }
         }
