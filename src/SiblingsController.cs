@@ -72,7 +72,7 @@ public class SiblingsController : EnemyController
         CalculateMoveDirection();
 
         //Use fleeing direction if we are detecting the player or an enemy
-        if (_playerReceptor != null || _detectionList.Count > 0)   
+        if ((_playerReceptor != null && (_playerReceptor.GetPlayerType() & _creatureFears) != 0) || _detectionList.Count > 0)
         {
             _moveDirection = _aiController.GetEscapeDirection(transform.position, -GetSurroundingsDirection(), ref _fleeSideDirection);
         }

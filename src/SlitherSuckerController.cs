@@ -384,7 +384,7 @@ public class SlitherSuckerController : EnemyController
                 // The pull grows as the target moves outward past the inner radius; Lerp clamps
                 // the result, so past the point where lerpD reaches 1 the maximum force applies.
                 float lerpD = distanceToCenter - minimumRadius;
-                float distanceOffset = (_maximumRadiusPercentage / _minimumRadiusPercentage);
+                float distanceOffset = _targetRangeLimit * (_maximumRadiusPercentage - _minimumRadiusPercentage);
                 lerpD = lerpD / distanceOffset;
 
                 float pullForceAmount = Mathf.Lerp(_minimumPullForce, _maximumPullForce, lerpD);

@@ -109,7 +109,8 @@ public class UIController : MonoBehaviour, IAudioPlayer
         {
             _targetNutrientPercentage = percentage;
             // A change during a running animation only retargets it, so only one coroutine runs at
-            // a time.
+            // a time. It also cancels a stop that a direct set asked for in this frame.
+            _stopResizing = false;
             if(!_inNutrientResizing)
             {
                 StartCoroutine(ResizeNutrientsPercentage());
@@ -146,7 +147,8 @@ public class UIController : MonoBehaviour, IAudioPlayer
         // With a speed of 0.5 per second, filling the bar from 0 to 1 takes two seconds.
         while (currentnutrientPercentage != _targetNutrientPercentage && !_stopResizing)
         {
-            currentnutrientPercentage = Mathf.MoveTowards(currentnutrientPercentage, _targetNutrientPercentage, _resizeSpeed * Time.deltaTime);
+            // Moves on from the shown value, which a direct set may have changed.
+            currentnutrientPercentage = Mathf.MoveTowards(_nutrientPercentage, _targetNutrientPercentage, _resizeSpeed * Time.deltaTime);
             _nutrientPercentage = currentnutrientPercentage;
             _UINutrientsFill.localScale = Vector3.one * _nutrientPercentage;
             yield return null;
