@@ -505,7 +505,7 @@ public class OrroController : EnemyController
         }
 
         Vector3 bestPoint = _aiController.GetBestPointFromTo(_orroBody[0].position, targetMovePosition, mask,
-                                                            out bool success, out bool fromPlayerTrail, out Vector3 fromPlayerTrailPos);
+                                                            out bool success, out bool foundTarget, out Vector3 closestPoint);
 
         //If we cant find a valid pos, then just stop
         if (!success)
@@ -533,10 +533,8 @@ public class OrroController : EnemyController
         //On Chasing, move on to a random neighbour once the current waypoint is reached
         if ((_currentWayPoint.transform.position - _orroBody[0].position).magnitude <= _targetDistanceThreshold)
         {
-            AIWayPoint nextWaypoint = _currentWayPoint.GetRandomNeighbour();
-
             // A null neighbour marks the end of the chase route, and that ends the cave stage.
-            _currentWayPoint = nextWaypoint;
+            _currentWayPoint = _currentWayPoint.GetRandomNeighbour();
 
             if (_currentWayPoint == null)
             {
@@ -548,8 +546,8 @@ public class OrroController : EnemyController
 
         Vector3 targetMovePosition = _currentWayPoint.transform.position;
         Vector3 bestPoint = _aiController.GetBestPointFromTo(_orroBody[0].position, targetMovePosition, 0, 
-                                                                out bool success, out bool fromPlayerTrail, 
-                                                                out Vector3 fromPlayerTrailPos);
+                                                                out bool success, out bool foundTarget, 
+                                                                out Vector3 closestPoint);
 
         if (!success)
         {
@@ -795,12 +793,12 @@ public class OrroController : EnemyController
             return;
         }
 
-        Transform orroBody = _orroBody[0];
+        Transform head = _orroBody[0];
 
         // Falls back to the base radius before Init has set the current one.
         float radius = (_onStuckPosition ? _playerStuckDetectionRadius : (_currentPlayerDetectionRadius == 0 ? _playerDetectionRadius : _currentPlayerDetectionRadius));
 
-        Gizmos.DrawWireSphere(orroBody.position, radius);
+        Gizmos.DrawWireSphere(head.position, radius);
     }
 
     #endregion
