@@ -494,8 +494,8 @@ public class VobbleController : EnemyController
         // Reset every tick. Only the flee branch raises it.
         _fleeMultiplier = 1f;
 
-        Vector3 result;
-        Vector3 position = _vobbleTargetTrail;
+        Vector3 bestPoint;
+        Vector3 targetPosition = _vobbleTargetTrail;
 
         // Sees the player but cannot attack, so it runs from the player's direction at the boosted
         // speed.
@@ -515,14 +515,14 @@ public class VobbleController : EnemyController
                 AIWayPoint nextWayPoint = _currentWayPoint.GetBestNeighbourInDirection(-_vobbleBody[0].right);
                 if (nextWayPoint != null) _currentWayPoint = nextWayPoint;
             }
-            position = _currentWayPoint.transform.position;
+            targetPosition = _currentWayPoint.transform.position;
         }
 
-        result = _aiController.GetBestPointFromTo(_vobbleBody[0].position, position, 0, out bool foundPoint, out bool escapingPoint, out Vector3 lastPosition);
+        bestPoint = _aiController.GetBestPointFromTo(_vobbleBody[0].position, targetPosition, 0, out bool foundPoint, out bool foundTarget, out Vector3 closestPoint);
 
-        // The trail follows the last pathing point unless the path result was an escape point.
-        if (!escapingPoint)
-            _vobbleTargetTrail = lastPosition;
+        // Unless the path reached the target, the trail moves to the closest point it did reach.
+        if (!foundTarget)
+            _vobbleTargetTrail = closestPoint;
 
         // No path was found, so it switches to the closest waypoint with a different ID and holds
         // still for this tick.
@@ -534,7 +534,7 @@ public class VobbleController : EnemyController
             return;
         }
 
-        _moveDirection = result - _vobbleBody[0].position;
+        _moveDirection = bestPoint - _vobbleBody[0].position;
 
         _moveDirection.z = 0;
         _moveDirection.Normalize();
