@@ -271,20 +271,20 @@ public class SlitherSuckerController : EnemyController
         Vector3 target = _entityToFeed.GetHunterPosition();
         // Each bone turns to face the one in front of it; when that bone has already been eaten it
         // faces the feeding point instead.
-        Vector3 previews = target;
+        Vector3 previousPosition = target;
         
         for (int i = 0; i < _slitherSuckerBody.Length; i++)
         {
             // Already eaten
             if (_slitherSuckerBody[i] == null)
             {
-                previews = target;
+                previousPosition = target;
                 continue;
             }
 
             _slitherSuckerBody[i].transform.position = Vector3.MoveTowards(_slitherSuckerBody[i].transform.position, target, fixedDeltaTime * _eatenSpeed);
 
-            Vector3 direction = previews - _slitherSuckerBody[i].transform.position;
+            Vector3 direction = previousPosition - _slitherSuckerBody[i].transform.position;
 
             // The head has no bone in front of it, so its direction is flipped to point it away
             // from the feeding point.
@@ -309,7 +309,7 @@ public class SlitherSuckerController : EnemyController
             else
             {
                 shouldDestroyEnemy = false;
-                previews = _slitherSuckerBody[i].position;
+                previousPosition = _slitherSuckerBody[i].position;
             }
         }
 
