@@ -51,8 +51,8 @@ public class OptionsMenu : MonoBehaviour
 				value = 0f;
 
 			musicSlider.value = value;
-			int text = Mathf.FloorToInt(100.0f * value);
-			musicText.text = text + "%";
+			int percent = Mathf.FloorToInt(100.0f * value);
+			musicText.text = percent + "%";
 
 			// Convert to dBSPL
 			value = Mathf.Log10(value) * 20;
@@ -75,8 +75,8 @@ public class OptionsMenu : MonoBehaviour
 				value = 0f;
 
 			soundSlider.value = value;
-			int text = Mathf.FloorToInt(100.0f * value);
-			soundText.text = text + "%";
+			int percent = Mathf.FloorToInt(100.0f * value);
+			soundText.text = percent + "%";
 
 			// Convert to dBSPL
 			value = Mathf.Log10(value) * 20;
@@ -97,8 +97,8 @@ public class OptionsMenu : MonoBehaviour
 				value = 0f;
 
 			ambientSlider.value = value;
-			int text = Mathf.FloorToInt(100.0f * value);
-			ambientText.text = text + "%";
+			int percent = Mathf.FloorToInt(100.0f * value);
+			ambientText.text = percent + "%";
 
 			// Convert to dBSPL
 			value = Mathf.Log10(value) * 20;
@@ -166,8 +166,8 @@ public class OptionsMenu : MonoBehaviour
 	public void MusicValueChanged(float value)
 	{
 		// Floors the label, so 0.756 shows "75%".
-		int text = Mathf.FloorToInt(100.0f * value);
-		musicText.text = text + "%";
+		int percent = Mathf.FloorToInt(100.0f * value);
+		musicText.text = percent + "%";
 
 		// Convert to dBSPL
 		value = Mathf.Log10(value) * 20;
@@ -179,8 +179,8 @@ public class OptionsMenu : MonoBehaviour
 
 	public void SoundValueChanged(float value)
 	{
-		int text = Mathf.FloorToInt(100.0f * value);
-		soundText.text = text + "%";
+		int percent = Mathf.FloorToInt(100.0f * value);
+		soundText.text = percent + "%";
 
 		// Convert to dBSPL
 		value = Mathf.Log10(value) * 20;
@@ -197,8 +197,8 @@ public class OptionsMenu : MonoBehaviour
 
 	public void AmbientValueChanged(float value)
 	{
-		int text = Mathf.FloorToInt(100.0f * value);
-		ambientText.text = text + "%";
+		int percent = Mathf.FloorToInt(100.0f * value);
+		ambientText.text = percent + "%";
 
 		// Convert to dBSPL
 		value = Mathf.Log10(value) * 20;
