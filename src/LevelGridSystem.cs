@@ -33,7 +33,7 @@ public class LevelGridSystem
 
         foundTarget = true;
         closestPoint = targetNode.WorldPosition;
-        int startToTargetDistance = GetNodesDistance(startNode, targetNode);
+        int bestOptionHCost = GetNodesDistance(startNode, targetNode);
         Node bestOption = startNode;
 
         while (openSet.Count > 0)
@@ -84,9 +84,9 @@ public class LevelGridSystem
                                             // enters the open set, so it tracks the smallest hCost
                                             // seen. It starts at the start node, so there is
                                             // always a fallback.
-                                            if (neighbour.hCost < startToTargetDistance)
+                                            if (neighbour.hCost < bestOptionHCost)
                                             {
-                                                startToTargetDistance = neighbour.hCost;
+                                                bestOptionHCost = neighbour.hCost;
                                                 bestOption = neighbour;
                                             }
                                             openSet.Add(neighbour);
