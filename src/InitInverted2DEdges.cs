@@ -19,7 +19,7 @@ public class InitInverted2DEdges : MonoBehaviour
 
         // Create points
         float angle;
-        float signX, signY;
+        float x, y;
         float radius = diameter * 0.5f;
 
         for (int i = 0; i < NumEdges; i++)
@@ -27,9 +27,9 @@ public class InitInverted2DEdges : MonoBehaviour
             // With NumEdges 4 and diameter 2, the points are (1,0), (0,1), (-1,0), (0,-1), and the
             // extra last slot repeats (1,0).
             angle = (Mathf.PI * 2f) * i / NumEdges;
-            signX = radius * Mathf.Cos(angle);
-            signY = radius * Mathf.Sin(angle);
-            points[i] = new Vector2(signX, signY);
+            x = radius * Mathf.Cos(angle);
+            y = radius * Mathf.Sin(angle);
+            points[i] = new Vector2(x, y);
         }
 
         // Loop the first point
