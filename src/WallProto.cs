@@ -16,10 +16,10 @@ public class WallProto : MonoBehaviour
         float distance = endPos.magnitude;
 
         // Rows are placed 0.9 units apart along the wall, so a length of 9 gives 10 rows.
-        int rightSide = Mathf.RoundToInt(distance / 0.9f);
+        int rowCount = Mathf.RoundToInt(distance / 0.9f);
         for (int i = 0; i < width; i++)
         {
-            for (int j = 0; j < rightSide; j++)
+            for (int j = 0; j < rowCount; j++)
             {
                 // Odd rows move half a unit to the side, so the bubbles stack in a staggered
                 // pattern.
