@@ -95,18 +95,18 @@ public class Grid
             {
                 Vector2 worldPoint = bottomLeft + Vector2.right * (x * _nodeDiameter + _nodeRadius) + Vector2.up * (y * _nodeDiameter + _nodeRadius);
                 // Any collider in the mask overlapping the cell marks it unwalkable.
-                Collider2D walkableCollider = Physics2D.OverlapCircle(worldPoint, _nodeRadius, (int)_collisionMask);
-                bool walkable = (walkableCollider == null);
+                Collider2D blockingCollider = Physics2D.OverlapCircle(worldPoint, _nodeRadius, (int)_collisionMask);
+                bool walkable = (blockingCollider == null);
 
-                int nodeLayer = walkable ? 0 : walkableCollider.gameObject.layer;
+                int nodeLayer = walkable ? 0 : blockingCollider.gameObject.layer;
 
                 grid[x, y] = new Node(walkable, worldPoint, x, y, nodeLayer);
 
                 // A collider tagged "Destroyable" must carry a BreakableWall whose PreGridInit has
                 // run, or this call throws.
-                if (!walkable && walkableCollider.gameObject.CompareTag("Destroyable"))
+                if (!walkable && blockingCollider.gameObject.CompareTag("Destroyable"))
                 {
-                    walkableCollider.gameObject.GetComponent<BreakableWall>().AddCollidingNode(grid[x, y]);
+                    blockingCollider.gameObject.GetComponent<BreakableWall>().AddCollidingNode(grid[x, y]);
                 }
             }
         }
