@@ -47,7 +47,7 @@ public class BumpaController : EnemyController
 
         Vector3 destination   = _currentWayPoint.transform.position;
         // The path query's extra outputs are discarded.
-        Vector3 viaPoint      = _aiController.GetBestPointFromTo(transform.position, destination, 0, out bool _1, out bool _2, out Vector3 _3);
+        Vector3 viaPoint      = _aiController.GetBestPointFromTo(transform.position, destination, 0, out _, out _, out _);
 
         _moveDirection = viaPoint - transform.position;
         _moveDirection.z = 0.0f;
