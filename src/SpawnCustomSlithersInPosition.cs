@@ -26,16 +26,16 @@ public class SpawnCustomSlithersInPosition : MonoBehaviour, IEnemySpawner, ITrig
         if (_spawnPositions == null) return;
 
         SlitherSuckerController enemy;
-        Vector3 temp;
+        Vector3 upDirection;
         for (int i = 0; i < _spawnPositions.Length; i++)
         {
             // Turns the spawn point's z angle into the up direction the spawned serpent faces.
-            temp = Quaternion.Euler(0, 0, _spawnPositions[i].zRotation) * Vector3.up;
+            upDirection = Quaternion.Euler(0, 0, _spawnPositions[i].zRotation) * Vector3.up;
             // Get enemy template
             enemy = _aiController.GetEnemyTemplate(Variables.Creatures.Slither) as SlitherSuckerController;
 
             // Spawn enemy
-            enemy = Instantiate(enemy, transform.position + _spawnPositions[i].position, Quaternion.FromToRotation(Vector3.up, temp), _aiController.transform);
+            enemy = Instantiate(enemy, transform.position + _spawnPositions[i].position, Quaternion.FromToRotation(Vector3.up, upDirection), _aiController.transform);
             // The template may be inactive, so the copy is activated before it is configured.
             enemy.gameObject.SetActive(true);
 
@@ -90,8 +90,8 @@ public class SpawnCustomSlithersInPosition : MonoBehaviour, IEnemySpawner, ITrig
         Gizmos.color = Color.magenta;
         for (int i = 0; i < _spawnPositions.Length; i++)
         {
-            Vector3 temp = Quaternion.Euler(0, 0, _spawnPositions[i].zRotation) * Vector3.up;
-            Gizmos.DrawRay(transform.position + _spawnPositions[i].position, temp);
+            Vector3 upDirection = Quaternion.Euler(0, 0, _spawnPositions[i].zRotation) * Vector3.up;
+            Gizmos.DrawRay(transform.position + _spawnPositions[i].position, upDirection);
             Gizmos.DrawIcon(transform.position + _spawnPositions[i].position, Variables.GeneralVariables.GetGizmoIcon(Variables.Creatures.Slither), false);
         }
     }
