@@ -48,7 +48,7 @@ public class GumpSuckerController : EnemyController
 
         // Assumes at least two entries in _suckerEyes and _basicEyes; each slot shows either the
         // sucker eye or the basic eye.
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < setActiveEyes.Length; i++)
         {
             _suckerEyes[i].gameObject.SetActive(setActiveEyes[i]);
 
